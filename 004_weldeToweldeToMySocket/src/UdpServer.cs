@@ -74,7 +74,11 @@ namespace weldeTo.weldeTo.MySocket
                 uint SIO_UDP_CONNRESET = 0x80000000 | 0x18000000 | 12;
                 // With this option off, an ICMP port-unreachable caused by an earlier SendTo no
                 // longer surfaces as an error on the next receive.
-                _sockUdp.IOControl(unchecked((int)SIO_UDP_CONNRESET), new byte[] { Convert.ToByte(false) }, null);
+                // SIO_UDP_CONNRESET is a Windows option; other systems have no such control.
+                if (Environment.OSVersion.Platform == PlatformID.Win32NT)
+                {
+                    _sockUdp.IOControl(unchecked((int)SIO_UDP_CONNRESET), new byte[] { Convert.ToByte(false) }, null);
+                }
 
                 if (UdpStart != null)
                 {
