@@ -13,4 +13,7 @@ dotnet build DyPlayRalvaRo.slnx -nologo -v q
 [ "$1" = "--no-test" ] && exit 0
 export MONO_IOMAP=all
 runner=$(ls ~/.nuget/packages/xunit.runner.console/2.9.3/tools/net472/xunit.console.exe)
-xvfb-run -a -s "-screen 0 1280x1024x24" mono "$runner" bin/Tests.dll -parallel none
+status=0
+xvfb-run -a -s "-screen 0 1280x1024x24" mono "$runner" bin/Tests.dll -parallel none -xml bin/results.xml || status=$?
+python3 -c "import xml.etree.ElementTree as E; a=E.parse('bin/results.xml').getroot().find('assembly'); print('%s passed, %s failed' % (a.get('passed'), int(a.get('failed')) + int(a.get('errors'))))"
+exit $status
