@@ -920,7 +920,7 @@ namespace Melvilix.weldeTo.DyPlayControl
 						f.Close();
                         if (fSDVideo != null)
                         {
-                            fSDVideo.fDownPreMax(iCurPage);
+                            fSDVideo.fDownPreMax(iZongPage);
 
                             if (iCurPage == iZongPage + 1)
                             {
@@ -935,7 +935,7 @@ namespace Melvilix.weldeTo.DyPlayControl
                                 }
                                 this.Invoke(method);
                             }
-                            fSDVideo.fDownPreValue(iZongPage);
+                            fSDVideo.fDownPreValue(iCurPage);
                         }
 			        }
 			        break;
