@@ -10,19 +10,10 @@ using Evrcc;
 using ptt;
 using System.Net.Sockets;
 using RalvaRo.Common;
-using RalvaRo.Model;
-using BrileroEnum.MsgSocket;
-using AppTools;
-using RalvaRo.Resource;
-using TCPFrameWork;
 using System.IO;
 using System.Data;
 using System.Threading;
 using System.Windows.Forms;
-using Google.ProtocolBuffers;
-using ShanliTech.Socket.Proto.TCP1903.TCPPack;
-using RalvaRo.BLL.LoadSoftware;
-using RalvaRo.BLL.Keyboard;
 using ShanliTech.Json;
 
 namespace RalvaRo.BLL
