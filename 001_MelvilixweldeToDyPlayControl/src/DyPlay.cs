@@ -920,7 +920,7 @@ namespace Melvilix.weldeTo.DyPlayControl
 						f.Close();
                         if (fSDVideo != null)
                         {
-                            fSDVideo.fDownPreMax(iZongPage);
+                            fSDVideo.fDownPreMax(iCurPage);
 
                             if (iCurPage == iZongPage + 1)
                             {
@@ -935,7 +935,7 @@ namespace Melvilix.weldeTo.DyPlayControl
                                 }
                                 this.Invoke(method);
                             }
-                            fSDVideo.fDownPreValue(iCurPage);
+                            fSDVideo.fDownPreValue(iZongPage);
                         }
 			        }
 			        break;
@@ -1312,11 +1312,11 @@ namespace Melvilix.weldeTo.DyPlayControl
         {
             if (tcpClient != null && tcpClient.TcpConYN && bDVR)//检测是否已连接
             {
-                byte[] bytSend = ByteBase.SnedByte((byte)0x30, _strSim, new byte[] { 0x00, 0x00, 0x00, 0x00 });
-                tcpClient.TcpSend(bytSend);
-
                 fRecord = new frmRecord(_strSim);
                 fRecord.sendData = new frmRecord.SendData(SendByte);
+
+                byte[] bytSend = ByteBase.SnedByte((byte)0x30, _strSim, new byte[] { 0x00, 0x00, 0x00, 0x00 });
+                tcpClient.TcpSend(bytSend);
                 fRecord.ShowDialog();
                 fRecord = null;
             }

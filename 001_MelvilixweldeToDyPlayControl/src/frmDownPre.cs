@@ -7,7 +7,7 @@ namespace Melvilix.weldeTo.DyPlayControl
     /// SD卡录像下载进度
     /// </summary>
     /// <remarks>
-    /// 进度由接收线程（0x97）更新；下载未完成时关闭窗口，通过 sendClose 通知终端取消下载（0x98）。
+    /// 进度由接收线程（0x97）更新；下载完成由程序调用 Close 关闭，用户提前关闭时通过 sendClose 通知终端取消下载（0x98）。
     /// </remarks>
     internal class frmDownPre : Form
     {
@@ -17,6 +17,10 @@ namespace Melvilix.weldeTo.DyPlayControl
         private System.Windows.Forms.ProgressBar pbrDown;
         private System.Windows.Forms.Label lblDown;
         private System.Windows.Forms.Button btnCancel;
+        /// <summary>
+        /// 由程序关闭（下载完成或断开），不是用户取消
+        /// </summary>
+        private bool bClose;
 
         internal frmDownPre()
         {
@@ -97,7 +101,7 @@ namespace Melvilix.weldeTo.DyPlayControl
         }
 
         /// <summary>
-        /// 设置进度最大值（总包数）
+        /// 设置进度最大值
         /// </summary>
         internal void pbrMax(int iMax)
         {
@@ -108,7 +112,7 @@ namespace Melvilix.weldeTo.DyPlayControl
         }
 
         /// <summary>
-        /// 设置当前进度（已收到的包数），超过最大值时显示为满
+        /// 设置当前进度，超过最大值时显示为满
         /// </summary>
         internal void pbrValue(int iValue)
         {
@@ -119,20 +123,30 @@ namespace Melvilix.weldeTo.DyPlayControl
             });
         }
 
+        /// <summary>
+        /// 下载完成时由程序关闭窗口（不通知终端）
+        /// </summary>
+        internal new void Close()
+        {
+            bClose = true;
+            base.Close();
+        }
+
         private void btnCancel_Click(object sender, EventArgs e)
         {
-            this.Close();
+            this.DialogResult = DialogResult.Cancel;
         }
 
         /// <summary>
-        /// 下载未完成时关闭：通知终端取消下载
+        /// 用户提前关闭（取消或关闭按钮）：通知终端取消下载
         /// </summary>
         private void frmDownPre_FormClosing(object sender, FormClosingEventArgs e)
         {
-            if (pbrDown.Value < pbrDown.Maximum && sendClose != null)
+            if (!bClose && sendClose != null)
             {
                 sendClose();
             }
+            bClose = false;
         }
     }
 }

@@ -26,6 +26,7 @@ namespace Melvilix.weldeTo.DyPlayControl
         private const int iSoundPack = 1024;
 
         private string strSim;
+        private volatile string strState = "正在等待终端应答...";
         private Recording recording;
         private System.Threading.Timer sendTimer;
         private readonly object lockRec = new object();
@@ -50,7 +51,6 @@ namespace Melvilix.weldeTo.DyPlayControl
             this.lblState.AutoSize = true;
             this.lblState.Location = new System.Drawing.Point(12, 18);
             this.lblState.Name = "lblState";
-            this.lblState.Text = "正在等待终端应答...";
             // 
             // btnEnd
             // 
@@ -70,6 +70,7 @@ namespace Melvilix.weldeTo.DyPlayControl
             this.MinimizeBox = false;
             this.Name = "frmRecord";
             this.StartPosition = System.Windows.Forms.FormStartPosition.CenterParent;
+            this.Load += new System.EventHandler(this.frmRecord_Load);
             this.FormClosing += new System.Windows.Forms.FormClosingEventHandler(this.frmRecord_FormClosing);
             this.ResumeLayout(false);
             this.PerformLayout();
@@ -105,8 +106,12 @@ namespace Melvilix.weldeTo.DyPlayControl
             }
         }
 
-        private void ShowState(string strState)
+        /// <summary>
+        /// 显示对讲状态；窗口尚未显示时留到 Load 再显示
+        /// </summary>
+        private void ShowState(string _strState)
         {
+            strState = _strState;
             if (this.IsHandleCreated)
             {
                 this.BeginInvoke(new MethodInvoker(() =>
@@ -114,6 +119,11 @@ namespace Melvilix.weldeTo.DyPlayControl
                     lblState.Text = strState;
                 }));
             }
+        }
+
+        private void frmRecord_Load(object sender, EventArgs e)
+        {
+            lblState.Text = strState;
         }
 
         /// <summary>
