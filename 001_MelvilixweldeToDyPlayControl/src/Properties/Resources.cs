@@ -8,9 +8,17 @@ namespace Melvilix.weldeTo.DyPlayControl.Properties
     /// </summary>
     internal class Resources
     {
+        /// <summary>
+        /// 空白占位图：灰色实心方块（透明的空图会让云台按钮看不见）
+        /// </summary>
         private static Bitmap Blank(int iWidth, int iHeight)
         {
-            return new Bitmap(iWidth, iHeight);
+            Bitmap bmp = new Bitmap(iWidth, iHeight);
+            using (Graphics g = Graphics.FromImage(bmp))
+            {
+                g.Clear(SystemColors.ControlDark);
+            }
+            return bmp;
         }
 
         // 云台控制按钮：无下划线为鼠标进入时的图，带下划线为常态图
