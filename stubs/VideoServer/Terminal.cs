@@ -44,8 +44,9 @@ namespace VideoServer
 
         /// <summary>帧率, 在 0x01 的 [16] 中上报</summary>
         public int FrameRate = 25;
-        /// <summary>终端应用的最后一次参数设置: 命令与数据</summary>
+        /// <summary>终端应用的最后一次设置; 收到的对讲声音字节数</summary>
         public string Settings = "";
+        public int IntercomBytes;
         public Action<string> Log = s => Console.WriteLine(DateTime.Now.ToString("HH:mm:ss.fff ") + s);
 
         public Terminal(string address, int port, string terminal, string user, string password, string sdFolder)
@@ -178,10 +179,18 @@ namespace VideoServer
                 case 145:
                     if (s.Update != null) UpdatePacket(socket, s, data);
                     break;
-                default:
-                    Settings = string.Format("0x{0:X2} {1}", cmd, BitConverter.ToString(data));
+                case 0x05: Interlocked.Add(ref IntercomBytes, data.Length); break;
+                case 0x02://frmConfig: [0] 帧率
+                    FrameRate = Math.Max(1, (int)data[0]);
+                    Settings = "frame rate " + FrameRate;
+                    foreach (var p in Logged()) Send(p.Key, p.Value, ByteBase.SnedByte(0x01, sim, new[] { (byte)FrameRate }));
                     Log("applied " + Settings);
                     break;
+                case 0x65://frmSendJx: ASCII 设置, 末尾一个0
+                    Settings = Encoding.ASCII.GetString(data).TrimEnd('\0');
+                    Log("applied " + Settings);
+                    break;
+                default: Log(string.Format("0x{0:X2} not handled", cmd)); break;
             }
         }
 
