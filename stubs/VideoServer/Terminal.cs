@@ -106,6 +106,8 @@ namespace VideoServer
 
         private void Send(Socket socket, Session s, byte[] frame)
         {
+            // 客户端不告而别时 (发送失败后) 不再给它发
+            if (!socket.Connected) { Drop(new RevMsg { socket = socket, strMsg = "client gone" }); return; }
             lock (s.SendLock) server.TcpSendTo(socket, frame);
         }
 
@@ -150,7 +152,7 @@ namespace VideoServer
                 case 0x31:
                 case 0x3B:
                     Send(socket, s, ByteBase.SnedByte(0x53, sim, new byte[] { cmd, 0x00 }));
-                    Log(cmd == 0x30 ? "intercom start" : cmd == 0x31 ? "intercom stop" : "re-upload data deleted");
+                    Log(cmd == 0x30 ? "intercom start" : cmd == 0x31 ? "intercom stop, " + IntercomBytes + " bytes of voice so far" : "re-upload data deleted");
                     break;
                 case 0x23: Log(Ptz(data)); break;
                 case 0x92: ListCards(socket, s); break;
@@ -199,7 +201,7 @@ namespace VideoServer
         {
             if (p.Length != 7 || p[0] != 0xff || p[6] != (byte)(p[1] + p[2] + p[3] + p[4] + p[5]))
                 return "PTZ checksum error: " + BitConverter.ToString(p);
-            return string.Format("PTZ channel {0}: {1:X2} {2:X2} speed {3:X2}/{4:X2}", p[1], p[2], p[3], p[4], p[5]);
+            return string.Format("PTZ channel {0}: {1:X2} {2:X2} {3:X2} {4:X2}", p[1], p[2], p[3], p[4], p[5]);
         }
 
         private void UpdatePacket(Socket socket, Session s, byte[] data)

@@ -190,8 +190,8 @@ namespace Tests.DyPlay
                     Ui.Call(f, b, null, EventArgs.Empty);
             });
             Ui.WaitFor(() => Ui.ServerLog.Count(l => l.StartsWith("PTZ channel 1")) == 7, "seven PTZ commands");
-            Assert.Contains("PTZ channel 1: 00 08 speed 00/01", Ui.ServerLog);
-            Assert.Contains("PTZ channel 1: 00 07 speed 00/63", Ui.ServerLog);
+            Assert.Contains("PTZ channel 1: 00 08 00 01", Ui.ServerLog);
+            Assert.Contains("PTZ channel 1: 00 07 00 63", Ui.ServerLog);
             Assert.DoesNotContain(Ui.ServerLog, l => l.Contains("checksum error"));
             Ui.Run(() => f.Close());
             Ui.WaitFor(() => Item("fPTZ") == null, "PTZ window released");
