@@ -2498,14 +2498,15 @@ namespace RalvaRo
             foreach (byte[] data in blist)
             {
                 string file = filesarr[i];
-                //把文件中的组ID替换成组名称，更容易识别。
-                int index = file.IndexOf('_');
-                if (index > 0)
+                //把文件中的组ID替换成组名称，更容易识别。文件名为 时间_组ID_用户ID
+                int index = file.IndexOf('_') + 1;
+                int end = file.IndexOf('_', index);
+                if (index > 0 && end > index)
                 {
-                    uint gid = Convert.ToUInt32(file.Substring(0, index));
+                    uint gid = Convert.ToUInt32(file.Substring(index, end - index));
                     if (GroupList.ContainsKey(gid))
                     {
-                        file = GroupList[gid].name + file.Substring(index);
+                        file = file.Substring(0, index) + GroupList[gid].name + file.Substring(end);
                     }
                 }
                 string path = Path.Combine(TargetPath, file + ".wav");
