@@ -106,8 +106,8 @@ namespace Melvilix.weldeTo.DyPlayControl
             this._strSim = string.Empty;
             this._strIP = string.Empty;
             this._intPort = 0;
-            this._strSDPath = "FileRecv\\SDVideo";
-            this._strPicturePath = "FileRecv\\CapturePicture";
+            this._strSDPath = Path.Combine("FileRecv", "SDVideo");
+            this._strPicturePath = Path.Combine("FileRecv", "CapturePicture");
             this._bPicture = false;
 
             this.bPlaySound = false;
@@ -900,7 +900,7 @@ namespace Melvilix.weldeTo.DyPlayControl
 						String strName = System.Text.Encoding.ASCII.GetString(bytName);
 						String[] strNames = strName.Split(new char[] { '/' });
 						String strFileName = Path.GetFileName(strNames[5].ToString());
-						String strPath = _strSDPath + "\\" + strFileName;
+						String strPath = Path.Combine(_strSDPath, strFileName);
 						if (!IsFileInFolder(_strSDPath, strFileName, strPath))
 						{
 							break;
@@ -1424,7 +1424,7 @@ namespace Melvilix.weldeTo.DyPlayControl
         /// <param name="bytData">图片数据</param>
         private void SavePicture(String strNamePath, String strNO, byte[] bytData)
         {
-            String strCPath = strNamePath + "\\" + _strLP + "\\" + DateTime.Now.ToString("yyyy-MM-dd") + "\\" + strNO;
+            String strCPath = Path.Combine(strNamePath, _strLP, DateTime.Now.ToString("yyyy-MM-dd"), strNO);
             String strCName = _strLP + "-" + DateTime.Now.ToString("yyyyMMddHHmmss") + ".jpg";
 
             if (!Directory.Exists(strCPath))
@@ -1433,7 +1433,7 @@ namespace Melvilix.weldeTo.DyPlayControl
             }
 
             //创建一个文件流   
-            using (FileStream fst = new FileStream(strCPath + "\\" + strCName, System.IO.FileMode.Create, FileAccess.Write))
+            using (FileStream fst = new FileStream(Path.Combine(strCPath, strCName), System.IO.FileMode.Create, FileAccess.Write))
             {
                 //开始写入   
                 fst.Write(bytData, 0, bytData.Length);

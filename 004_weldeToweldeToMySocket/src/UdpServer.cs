@@ -154,7 +154,8 @@ namespace weldeTo.weldeTo.MySocket
                     revMsg.strEx = ex.Message + ex.StackTrace;
                     UdpExMsg(this, revMsg);
                 }
-                // Retries until a receive is posted, raising UdpExMsg on each failed attempt.
+                // Retries until a receive is posted, raising UdpExMsg on each failed attempt; stops
+                // once UdpClose has closed the socket.
                 while (true)
                 {
                     try
@@ -162,6 +163,10 @@ namespace weldeTo.weldeTo.MySocket
                         revData = new byte[bufferSize];
                         _sockUdp.BeginReceiveFrom(revData, 0, this.bufferSize, SocketFlags.None, ref senderIP, receiveCallback, _sockUdp);
                         break;
+                    }
+                    catch (ObjectDisposedException)
+                    {
+                        break;//UdpClose 已关闭套接字,不再接收
                     }
                     catch (Exception ey)
                     {

@@ -1,5 +1,5 @@
 // Example host for the DyPlay control: a window holding DyPlay, doing the host's part only.
-// Usage: DyPlayHost.exe <licence plate> <SIM or terminal number> <server IP> <server port>
+// Usage: DyPlayHost.exe <licence plate> <SIM or terminal number> <server IP> <server port> [capture picture folder]
 using System;
 using System.Windows.Forms;
 using Melvilix.weldeTo.DyPlayControl;
@@ -11,9 +11,9 @@ namespace DyPlayHost
         [STAThread]
         static int Main(string[] args)
         {
-            if (args.Length != 4)
+            if (args.Length != 4 && args.Length != 5)
             {
-                Console.Error.WriteLine("usage: DyPlayHost.exe <licence plate> <SIM or terminal number> <server IP> <server port>");
+                Console.Error.WriteLine("usage: DyPlayHost.exe <licence plate> <SIM or terminal number> <server IP> <server port> [capture picture folder]");
                 return 2;
             }
             Application.EnableVisualStyles();
@@ -28,7 +28,13 @@ namespace DyPlayHost
             dyPlay.SimOrNumber = args[1];
             dyPlay.ServerIP = args[2];
             dyPlay.ServerPort = int.Parse(args[3]);
+            if (args.Length == 5)
+            {
+                dyPlay.CapturePicturePath = args[4];
+                dyPlay.IsCapturePictureSave = true;
+            }
             form.Shown += (sender, e) => dyPlay.StartConn();
+            form.FormClosing += (sender, e) => dyPlay.DyPlayClose();
             Application.Run(form);
             return 0;
         }
