@@ -20,9 +20,9 @@ namespace RalvaRo.Common
         public static int TCP_SERVER_PORT = Convert.ToInt32(Setting("TCP_SERVER_PORT", "19300"));
 
         /// <summary>
-        /// 调度员角色
+        /// 调度员的角色值（与 MsgUser.role 比较）
         /// </summary>
-        public static int ddyRole = 0;
+        public static int ddyRole = 1;
 
         /// <summary>
         /// 应答结果：成功
