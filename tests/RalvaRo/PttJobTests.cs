@@ -39,7 +39,8 @@ namespace Tests.RalvaRo
             Assert.NotEqual(Constants.E_SUCCESS, refused.result);
             Assert.Equal("密码错误", refused.what);
 
-            Thread.Sleep(1100);   //Login refuses a second try within a second
+            Assert.False(chat.Login("ddy", "ddy123"));   //a second try within a second is ignored
+            Thread.Sleep(1100);
             Assert.True(chat.Login("ddy", "ddy123"));
             LoginEventArgs ok = f.Next<LoginEventArgs>("OnLogin");
             Assert.Equal(Constants.E_SUCCESS, ok.result);
@@ -135,8 +136,9 @@ namespace Tests.RalvaRo
         [Fact]
         public void J08_Own_mic_request_and_release_reach_the_others()
         {
-            Thread.Sleep(600);   //RequestMic ignores a press within 500 ms of the last one
+            Thread.Sleep(600);
             Assert.True(f.Ui(() => chat.RequestMic(10)));
+            Assert.False(f.Ui(() => chat.RequestMic(10)));   //a press within 500 ms of the last one is ignored
             Assert.Equal(Constants.E_SUCCESS, f.Next<ResultEventArgs>("OnRequestMic").result);
             f.Alice.Wait<MemberGetMic>(m => m.Uid == 1);
             Assert.True(chat.ReleaseMic(10));
