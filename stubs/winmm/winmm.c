@@ -73,37 +73,75 @@ typedef void (*wave_proc)(void *h, unsigned msg, DWORD_PTR inst, DWORD_PTR p1, D
 
 /* ---- handing a message to a Windows Forms window through Mono ---- */
 
-static void *(*p_root_domain)(void);
+static void *(*p_domain_get)(void);
 static void *(*p_thread_attach)(void *);
+static void (*p_thread_detach)(void *);
+static int (*p_shutting_down)(void);
+static int (*p_domain_unloading)(void *);
+static void *(*p_enter_gc_safe)(void **);
+static void (*p_exit_gc_safe)(void *, void **);
 static void *(*p_runtime_invoke)(void *, void *, void **, void **);
 static void *send_message;   /* System.Windows.Forms.XplatUI::SendMessage(IntPtr, Msg, IntPtr, IntPtr) */
-static pthread_once_t symbols_once = PTHREAD_ONCE_INIT, method_once = PTHREAD_ONCE_INIT;
+static void *set_background; /* System.Threading.Thread::set_IsBackground(bool) */
+static pthread_once_t symbols_once = PTHREAD_ONCE_INIT, method_once = PTHREAD_ONCE_INIT, thread_once = PTHREAD_ONCE_INIT;
 
 static void find_symbols(void)
 {
-    p_root_domain = dlsym(RTLD_DEFAULT, "mono_get_root_domain");
+    p_domain_get = dlsym(RTLD_DEFAULT, "mono_domain_get");
     p_thread_attach = dlsym(RTLD_DEFAULT, "mono_thread_attach");
+    p_thread_detach = dlsym(RTLD_DEFAULT, "mono_thread_detach");
+    p_shutting_down = dlsym(RTLD_DEFAULT, "mono_runtime_is_shutting_down");
+    p_domain_unloading = dlsym(RTLD_DEFAULT, "mono_domain_is_unloading");
+    p_enter_gc_safe = dlsym(RTLD_DEFAULT, "mono_threads_enter_gc_safe_region_unbalanced");
+    p_exit_gc_safe = dlsym(RTLD_DEFAULT, "mono_threads_exit_gc_safe_region_unbalanced");
     p_runtime_invoke = dlsym(RTLD_DEFAULT, "mono_runtime_invoke");
 }
 
-/* Runs on a thread attached to the runtime. */
+/* Looks a method up; runs on a thread attached to the runtime. */
+static void *find(void *image, const char *space, const char *name, const char *method, int params)
+{
+    void *(*class_from_name)(void *, const char *, const char *) = dlsym(RTLD_DEFAULT, "mono_class_from_name");
+    void *(*method_from_name)(void *, const char *, int) = dlsym(RTLD_DEFAULT, "mono_class_get_method_from_name");
+    void *klass = image && class_from_name ? class_from_name(image, space, name) : 0;
+    return klass && method_from_name ? method_from_name(klass, method, params) : 0;
+}
+
 static void find_method(void)
 {
     void *(*image_loaded)(const char *) = dlsym(RTLD_DEFAULT, "mono_image_loaded");
-    void *(*class_from_name)(void *, const char *, const char *) = dlsym(RTLD_DEFAULT, "mono_class_from_name");
-    void *(*method_from_name)(void *, const char *, int) = dlsym(RTLD_DEFAULT, "mono_class_get_method_from_name");
-    void *image = image_loaded ? image_loaded("System.Windows.Forms") : 0;
-    void *klass = image && class_from_name ? class_from_name(image, "System.Windows.Forms", "XplatUI") : 0;
-    send_message = klass && method_from_name ? method_from_name(klass, "SendMessage", 4) : 0;
+    send_message = find(image_loaded ? image_loaded("System.Windows.Forms") : 0, "System.Windows.Forms", "XplatUI", "SendMessage", 4);
 }
 
-static void post_to_window(DWORD_PTR hwnd, unsigned msg, void *handle, WAVEHDR *hdr)
+static void find_thread_method(void)
+{
+    void *(*get_corlib)(void) = dlsym(RTLD_DEFAULT, "mono_get_corlib");
+    set_background = find(get_corlib ? get_corlib() : 0, "System.Threading", "Thread", "set_IsBackground", 1);
+}
+
+/* Joins the device's thread to the runtime as a background thread. Returns the thread, 0 when it
+   cannot. */
+static void *attach(void *domain)
 {
     pthread_once(&symbols_once, find_symbols);
-    if (!p_root_domain || !p_thread_attach || !p_runtime_invoke) return;
-    p_thread_attach(p_root_domain());
+    if (!domain || !p_thread_attach || !p_thread_detach || !p_shutting_down || !p_domain_unloading || !p_runtime_invoke
+        || !p_enter_gc_safe || !p_exit_gc_safe)
+        return 0;
+    void *thread = p_thread_attach(domain);
+    pthread_once(&thread_once, find_thread_method);
+    if (thread && set_background) {
+        int yes = 1;
+        void *args[1] = { &yes };
+        void *exc = 0;
+        p_runtime_invoke(set_background, thread, args, &exc);
+    }
+    return thread;
+}
+
+/* Runs on a thread attached to the runtime. */
+static void post_to_window(DWORD_PTR hwnd, unsigned msg, void *handle, WAVEHDR *hdr)
+{
     pthread_once(&method_once, find_method);
-    if (!send_message) return;
+    if (!send_message || !p_runtime_invoke) return;
     void *wparam = handle, *lparam = hdr;
     int message = (int)msg;
     void *args[4] = { &hwnd, &message, &wparam, &lparam };
@@ -127,6 +165,8 @@ typedef struct {
     DWORD rate;                         /* bytes per second */
     DWORD flags;
     DWORD_PTR callback, instance;
+    void *domain;                       /* the Mono application domain that opened the device */
+    void *runtime_thread;               /* the device's thread once it has joined the runtime */
     pthread_t thread;
 } device;
 
@@ -151,21 +191,29 @@ static void report(device *d, WAVEHDR *h)
         if (d->callback) ((wave_proc)d->callback)(d, msg, d->instance, (DWORD_PTR)h, 0);
         break;
     case CALLBACK_WINDOW:
-        post_to_window(d->callback, msg, d, h);
+        if (d->runtime_thread) post_to_window(d->callback, msg, d, h);
         break;
     }
 }
 
+/* Once joined to the runtime, the thread stays in a GC safe region (as a blocking native call
+   would) except while it reports, so that the garbage collector does not wait for it; and it
+   leaves the runtime when the runtime shuts down or the device's application domain unloads,
+   which wait for the threads in them. */
 static void *run(void *arg)
 {
     device *d = arg;
+    void *stack_mark, *gc_safe = 0;
     pthread_mutex_lock(&d->mu);
-    while (!d->closing) {
+    while (!d->closing && !(d->runtime_thread && (p_shutting_down() || p_domain_unloading(d->domain)))) {
         if (d->ndone > 0) {
             WAVEHDR *h = d->done[0];
             take(d->done, &d->ndone, 0);
             pthread_mutex_unlock(&d->mu);
+            if (!d->runtime_thread) d->runtime_thread = attach(d->domain);
+            else p_exit_gc_safe(gc_safe, &stack_mark);
             report(d, h);
+            if (d->runtime_thread) gc_safe = p_enter_gc_safe(&stack_mark);
             pthread_mutex_lock(&d->mu);
             continue;
         }
@@ -189,12 +237,21 @@ static void *run(void *arg)
             }
             continue;
         }
-        pthread_cond_wait(&d->cv, &d->mu);
+        if (d->runtime_thread) {
+            struct timespec t;
+            clock_gettime(CLOCK_REALTIME, &t);
+            t.tv_nsec += 200000000;
+            if (t.tv_nsec >= 1000000000) { t.tv_sec++; t.tv_nsec -= 1000000000; }
+            pthread_cond_timedwait(&d->cv, &d->mu, &t);
+        } else {
+            pthread_cond_wait(&d->cv, &d->mu);
+        }
     }
     pthread_mutex_unlock(&d->mu);
-    pthread_mutex_destroy(&d->mu);
-    pthread_cond_destroy(&d->cv);
-    free(d);
+    if (d->runtime_thread) {
+        p_exit_gc_safe(gc_safe, &stack_mark);
+        p_thread_detach(d->runtime_thread);
+    }
     return 0;
 }
 
@@ -205,6 +262,8 @@ static unsigned open_device(int is_in, void **ph, DWORD_PTR id, const WAVEFORMAT
     if (!ph || !fmt) return MMSYSERR_INVALPARAM;
     device *d = calloc(1, sizeof(device));
     d->is_in = is_in;
+    pthread_once(&symbols_once, find_symbols);
+    if (p_domain_get) d->domain = p_domain_get();
     pthread_mutex_init(&d->mu, 0);
     pthread_cond_init(&d->cv, 0);
     d->running = !is_in;
@@ -281,8 +340,9 @@ static unsigned reset(device *d)
     return MMSYSERR_NOERROR;
 }
 
-/* The device's thread frees it; it is not joined, as it may be inside a callback waiting for a
-   lock the caller holds. */
+/* Ends the device's thread; it is not joined, as it may be inside a callback waiting for a lock
+   the caller holds. The device itself is kept: NAudio's finalizers may still unprepare headers
+   of a device that is closed. */
 static unsigned close_device(device *d)
 {
     if (!d) return MMSYSERR_INVALHANDLE;
