@@ -313,8 +313,7 @@ namespace Tests.RalvaRo
             public void Dispose()
             {
                 Alice.Dispose();
-                Server.Stop();
-                Chat.ConnectClose();
+                Server.Stop();   //eChatMain closed itself after the logout ack
             }
         }
 
