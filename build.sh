@@ -14,7 +14,16 @@ dotnet build DyPlayRalvaRo.slnx -nologo -v q
 [ "$1" = "--no-test" ] && exit 0
 export MONO_IOMAP=all
 runner=$(ls ~/.nuget/packages/xunit.runner.console/2.9.3/tools/net472/xunit.console.exe)
-status=0; rm -f bin/results.xml
-xvfb-run -a -s "-screen 0 1280x1024x24" mono "$runner" bin/Tests.dll -parallel none -noshadow -xml bin/results.xml || status=$?
-python3 -c "import xml.etree.ElementTree as E; a=E.parse('bin/results.xml').getroot().find('assembly'); print('%s passed, %s failed' % (a.get('passed'), int(a.get('failed')) + int(a.get('errors'))))"
+# Each part's tests run in a process of their own, so that one part's threads and windows
+# do not hold up another's.
+status=0; rm -f bin/results-*.xml
+for part in MySocket DyPlay RalvaRo; do
+    xvfb-run -a -s "-screen 0 1280x1024x24" mono "$runner" bin/Tests.dll -namespace Tests.$part \
+        -parallel none -noshadow -appdomains denied -xml bin/results-$part.xml || status=$?
+done
+python3 - <<'PY'
+import glob, xml.etree.ElementTree as E
+a = [E.parse(f).getroot().find('assembly') for f in glob.glob('bin/results-*.xml')]
+print('%d passed, %d failed' % (sum(int(x.get('passed')) for x in a), sum(int(x.get('failed')) + int(x.get('errors')) for x in a)))
+PY
 exit $status

@@ -12,7 +12,7 @@
  *    whose values are kept in memory; waveOutSetVolume/GetVolume keep the wave output volume.
  * Reports go the way the device was opened: CALLBACK_FUNCTION calls the function on the device's
  * own thread; CALLBACK_WINDOW hands the message to the window, as Windows posts it, through
- * Mono's Windows Forms (XplatUI.SendMessage, which queues it for the window's thread and wakes
+ * Mono's Windows Forms (XplatUI.PostMessage, which queues it for the window's thread and wakes
  * that thread's message loop); any other mode only marks the buffers done.
  */
 #include <dlfcn.h>
@@ -81,7 +81,7 @@ static int (*p_domain_unloading)(void *);
 static void *(*p_enter_gc_safe)(void **);
 static void (*p_exit_gc_safe)(void *, void **);
 static void *(*p_runtime_invoke)(void *, void *, void **, void **);
-static void *send_message;   /* System.Windows.Forms.XplatUI::SendMessage(IntPtr, Msg, IntPtr, IntPtr) */
+static void *send_message;   /* System.Windows.Forms.XplatUI::PostMessage(IntPtr, Msg, IntPtr, IntPtr) */
 static void *set_background; /* System.Threading.Thread::set_IsBackground(bool) */
 static pthread_once_t symbols_once = PTHREAD_ONCE_INIT, method_once = PTHREAD_ONCE_INIT, thread_once = PTHREAD_ONCE_INIT;
 
@@ -109,7 +109,7 @@ static void *find(void *image, const char *space, const char *name, const char *
 static void find_method(void)
 {
     void *(*image_loaded)(const char *) = dlsym(RTLD_DEFAULT, "mono_image_loaded");
-    send_message = find(image_loaded ? image_loaded("System.Windows.Forms") : 0, "System.Windows.Forms", "XplatUI", "SendMessage", 4);
+    send_message = find(image_loaded ? image_loaded("System.Windows.Forms") : 0, "System.Windows.Forms", "XplatUI", "PostMessage", 4);
 }
 
 static void find_thread_method(void)

@@ -84,6 +84,7 @@ namespace Tests.DyPlay
                 Ui.Control<ComboBox>(f, "cboTime").SelectedIndex = 0;
             });
             Ui.Click(f, "btnOK_Click");
+            Ui.Said("命令已发送");
             Ui.Logged("timed capture mask 02 every 5 s");
             Ui.WaitFor(() => Ui.Control<PictureBox>(f, "pic2").Image != null, "timed picture");
             Ui.Run(() => f.Close());
@@ -245,6 +246,7 @@ namespace Tests.DyPlay
             Ui.Run(() => Ui.Play.DyPlayClose());
             Assert.Null(Item("tcpClient"));
             Ui.WaitFor(() => Ui.ServerLog.Any(l => l.EndsWith("断开连接")), "server sees the client leave");
+            System.Threading.Thread.Sleep(1000);   //the closed client's own disconnect event (bDVR = false) comes after the server's
             Ui.Connect();
         }
     }
