@@ -81,7 +81,7 @@ static int (*p_domain_unloading)(void *);
 static void *(*p_enter_gc_safe)(void **);
 static void (*p_exit_gc_safe)(void *, void **);
 static void *(*p_runtime_invoke)(void *, void *, void **, void **);
-static void *send_message;   /* System.Windows.Forms.XplatUI::PostMessage(IntPtr, Msg, IntPtr, IntPtr) */
+static void *post_message;   /* System.Windows.Forms.XplatUI::PostMessage(IntPtr, Msg, IntPtr, IntPtr) */
 static void *set_background; /* System.Threading.Thread::set_IsBackground(bool) */
 static pthread_once_t symbols_once = PTHREAD_ONCE_INIT, method_once = PTHREAD_ONCE_INIT, thread_once = PTHREAD_ONCE_INIT;
 
@@ -109,7 +109,7 @@ static void *find(void *image, const char *space, const char *name, const char *
 static void find_method(void)
 {
     void *(*image_loaded)(const char *) = dlsym(RTLD_DEFAULT, "mono_image_loaded");
-    send_message = find(image_loaded ? image_loaded("System.Windows.Forms") : 0, "System.Windows.Forms", "XplatUI", "PostMessage", 4);
+    post_message = find(image_loaded ? image_loaded("System.Windows.Forms") : 0, "System.Windows.Forms", "XplatUI", "PostMessage", 4);
 }
 
 static void find_thread_method(void)
@@ -141,12 +141,12 @@ static void *attach(void *domain)
 static void post_to_window(DWORD_PTR hwnd, unsigned msg, void *handle, WAVEHDR *hdr)
 {
     pthread_once(&method_once, find_method);
-    if (!send_message || !p_runtime_invoke) return;
+    if (!post_message || !p_runtime_invoke) return;
     void *wparam = handle, *lparam = hdr;
     int message = (int)msg;
     void *args[4] = { &hwnd, &message, &wparam, &lparam };
     void *exc = 0;
-    p_runtime_invoke(send_message, 0, args, &exc);
+    p_runtime_invoke(post_message, 0, args, &exc);
 }
 
 /* ---- wave devices ---- */
