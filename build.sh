@@ -12,7 +12,7 @@ for c in stubs/*/*.c; do
 done
 dotnet build DyPlayRalvaRo.slnx -nologo -v q
 [ "$1" = "--no-test" ] && exit 0
-export MONO_IOMAP=all
+export ALSA_CONFIG_PATH=$PWD/stubs/alsa/asound.conf
 runner=$(ls ~/.nuget/packages/xunit.runner.console/2.9.3/tools/net472/xunit.console.exe)
 # Each part's tests run in a process of their own, so that one part's threads and windows
 # do not hold up another's.
