@@ -13,6 +13,8 @@ done
 dotnet build DyPlayRalvaRo.slnx -nologo -v q
 [ "$1" = "--no-test" ] && exit 0
 export ALSA_CONFIG_PATH=$PWD/stubs/alsa/asound.conf
+# The tests keep what they store (eChatMain's clip store among it) in a folder of their own, removed afterwards.
+export XDG_DATA_HOME=$(mktemp -d); trap 'rm -rf "$XDG_DATA_HOME"' EXIT
 runner=$(ls ~/.nuget/packages/xunit.runner.console/2.9.3/tools/net472/xunit.console.exe)
 # Each part's tests run in a process of their own, so that one part's threads and windows
 # do not hold up another's.
