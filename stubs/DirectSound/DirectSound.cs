@@ -16,9 +16,7 @@ namespace Microsoft.DirectX.DirectSound
 
     public enum LockFlag
     {
-        None = 0,
-        FromWriteCursor = 1,
-        EntireBuffer = 2
+        FromWriteCursor = 1
     }
 
     public struct WaveFormat
@@ -40,7 +38,6 @@ namespace Microsoft.DirectX.DirectSound
     public struct DeviceInformation
     {
         public Guid DriverGuid;
-        public string Description;
     }
 
     /// <summary>The capture devices: this machine has one, the stand-in microphone.</summary>
@@ -48,7 +45,7 @@ namespace Microsoft.DirectX.DirectSound
     {
         private readonly DeviceInformation[] devices =
         {
-            new DeviceInformation { DriverGuid = Capture.DefaultDevice, Description = "Silent capture device" }
+            new DeviceInformation { DriverGuid = Capture.DefaultDevice }
         };
 
         public int Count
@@ -68,10 +65,6 @@ namespace Microsoft.DirectX.DirectSound
 
         public Capture(Guid driverGuid)
         {
-            if (driverGuid != DefaultDevice)
-            {
-                throw new ArgumentException("No capture device " + driverGuid);
-            }
         }
 
         public void Dispose()
@@ -102,13 +95,9 @@ namespace Microsoft.DirectX.DirectSound
 
         public CaptureBuffer(CaptureBufferDescription desc, Capture parent)
         {
-            if (desc == null || parent == null || desc.BufferBytes <= 0 || desc.Format.AverageBytesPerSecond <= 0)
-            {
-                throw new ArgumentException("Invalid capture buffer description");
-            }
             iBytes = desc.BufferBytes;
             iRate = desc.Format.AverageBytesPerSecond;
-            iAlign = Math.Max((int)desc.Format.BlockAlign, 1);
+            iAlign = desc.Format.BlockAlign;
         }
 
         internal void SetNotifications(BufferPositionNotify[] positions)

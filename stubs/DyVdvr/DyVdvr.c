@@ -2,14 +2,13 @@
  * Stand-in for DyVdvr.dll, the video/audio renderer that DyVdvrAPI.cs (001) imports:
  * playinit, play, DrawPic, uninit. The real renderer decodes and draws; this one only keeps
  * each channel's state and counts what it is handed, so the control's code runs and a test
- * can see the frames that reached the renderer (DyVdvr_frames, DyVdvr_draws).
+ * can see the frames that reached the renderer (DyVdvr_frames).
  * Built by build.sh into bin/libDyVdvr.so; Mono finds it for DllImport("DyVdvr.dll").
  */
 #define MAXNO 64
 
 static int inited[MAXNO];
 static int frames[MAXNO];   /* play() calls since playinit */
-static int draws[MAXNO];    /* DrawPic() calls since playinit */
 
 static int ok(int iNo) { return iNo >= 0 && iNo < MAXNO; }
 
@@ -19,7 +18,6 @@ int playinit(int iNo, void *hWndNewParent, int enable_direct_output, int enable_
     if (!ok(iNo)) return 0;
     inited[iNo] = 1;
     __atomic_store_n(&frames[iNo], 0, __ATOMIC_SEQ_CST);
-    __atomic_store_n(&draws[iNo], 0, __ATOMIC_SEQ_CST);
     return 1;
 }
 
@@ -34,7 +32,6 @@ int play(int iNo, int iType, short iMediaType, const unsigned char *bytData, int
 /* 받은 비디오 그리기 */
 void DrawPic(int iNo)
 {
-    if (ok(iNo) && inited[iNo]) __atomic_add_fetch(&draws[iNo], 1, __ATOMIC_SEQ_CST);
 }
 
 void uninit(int iNo)
@@ -43,4 +40,3 @@ void uninit(int iNo)
 }
 
 int DyVdvr_frames(int iNo) { return ok(iNo) ? __atomic_load_n(&frames[iNo], __ATOMIC_SEQ_CST) : 0; }
-int DyVdvr_draws(int iNo) { return ok(iNo) ? __atomic_load_n(&draws[iNo], __ATOMIC_SEQ_CST) : 0; }

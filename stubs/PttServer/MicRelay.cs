@@ -19,7 +19,6 @@ namespace PttServer
 
         /// <summary>For a sender uid: the uids to relay its packet to, none if it does not hold a mic.</summary>
         public Func<uint, IEnumerable<uint>> ListenersOf;
-        public Action<string> Log = s => { };
 
         public MicRelay(IPAddress address, int port)
         {

@@ -66,7 +66,6 @@ namespace PttServer
         public void Start()
         {
             listener.Start();
-            relay.Log = Log;
             relay.Start();
             new Thread(AcceptLoop) { IsBackground = true, Name = "PttServer.Accept" }.Start();
             new Thread(PingLoop) { IsBackground = true, Name = "PttServer.Ping" }.Start();

@@ -40,7 +40,6 @@ namespace VideoServer
         private readonly byte[] password;
         private readonly Dictionary<Socket, Session> sessions = new Dictionary<Socket, Session>();
         private volatile bool online = true, running;
-        private int videoCount;
 
         /// <summary>帧率, 在 0x01 的 [16] 中上报</summary>
         public int FrameRate = 25;
@@ -90,7 +89,6 @@ namespace VideoServer
 
         /// <summary>打开的通道数 (全部客户端)</summary>
         public int OpenChannels { get { lock (sessions) return sessions.Values.Sum(x => x.Channels.Count); } }
-        public int VideoFrames { get { return videoCount; } }
 
         private void Drop(RevMsg e)
         {
@@ -343,7 +341,6 @@ namespace VideoServer
                         frame[0] = c;
                         Buffer.BlockCopy(BitConverter.GetBytes(n), 0, frame, 1, 8);
                         Send(p.Key, s, ByteBase.SnedByte(0x73, sim, frame));
-                        Interlocked.Increment(ref videoCount);
                     }
                     if (audio && s.Audio) Send(p.Key, s, ByteBase.SnedByte(0x05, sim, Tone()));
                     if (s.TimedMask != 0 && DateTime.Now >= s.NextTimed)

@@ -11,7 +11,7 @@ namespace RalvaRo.Common
         /// 取字符串（UTF-8）的 MD5，小写十六进制
         /// </summary>
         /// <param name="str">原文</param>
-        /// <param name="code">32 返回全部32位；16 返回中间16位</param>
+        /// <param name="code">32 返回全部32位</param>
         public static string md5(string str, int code)
         {
             byte[] hash;
@@ -24,8 +24,7 @@ namespace RalvaRo.Common
             {
                 sb.Append(b.ToString("x2"));
             }
-            string result = sb.ToString();
-            return code == 16 ? result.Substring(8, 16) : result;
+            return sb.ToString();
         }
     }
 }
