@@ -1,8 +1,10 @@
 // Stands for ShanliTech.Utils.Log (outside code, not served): the application logger
 // eChatMain and AudioManager write errors to (AppLogger.Instance.Log.Error).
-// Writes each line to standard error and to System.Diagnostics.Trace.
-using System;
-using System.Diagnostics;
+// Hands each line to a log4net logger, whose appender writes it to standard error.
+using log4net;
+using log4net.Appender;
+using log4net.Config;
+using log4net.Layout;
 
 namespace ShanliTech.Utils.Log
 {
@@ -15,26 +17,12 @@ namespace ShanliTech.Utils.Log
             get { return instance; }
         }
 
-        public Logger Log { get; private set; }
+        public ILog Log { get; private set; }
 
         private AppLogger()
         {
-            Log = new Logger();
-        }
-    }
-
-    public sealed class Logger
-    {
-        private readonly object writeLock = new object();
-
-        public void Error(string message)
-        {
-            string line = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss.fff") + " ERROR " + message;
-            lock (writeLock)
-            {
-                Console.Error.WriteLine(line);
-                Trace.WriteLine(line);
-            }
+            BasicConfigurator.Configure(new ConsoleAppender { Target = ConsoleAppender.ConsoleError, Layout = new PatternLayout("%date %level %message%newline") });
+            Log = LogManager.GetLogger(typeof(AppLogger));
         }
     }
 }
