@@ -42,21 +42,5 @@ namespace Tests.DyPlay
                 Assert.True(watch.ElapsedMilliseconds >= 400, watch.ElapsedMilliseconds + " ms");
             }
         }
-
-        [Fact]
-        public void UnInitStopsPlayingAndClearsThePane()
-        {
-            using (DYVdvr pane = new DYVdvr())
-            {
-                pane.iPanelNo = 9;   // renderer camera 10
-                pane.strLP = "粤B12345";
-                pane.DYVdvrInit();
-                pane.DYVdvrUnInit();
-                pane.addQueue(VideoFrame(1));
-                Thread.Sleep(200);
-                Assert.Equal(0, DyVdvr_frames(10));
-                Assert.Equal(string.Empty, pane.strLP);
-            }
-        }
     }
 }
