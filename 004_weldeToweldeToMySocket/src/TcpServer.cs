@@ -256,6 +256,7 @@ namespace weldeTo.weldeTo.MySocket
         {
             public Byte[] buffer;    //数据缓存  
             public Socket workSocket; //客户端连接
+            public string strRemote; //客户端地址, 接收失败后 RemoteEndPoint 已读不到
 
             /// <summary>
             /// 根据映射时设的预定义包大小设定缓存区
@@ -282,7 +283,7 @@ namespace weldeTo.weldeTo.MySocket
 
                 StateObject state = new StateObject(bufferSize);//初始化一个回调的对象实例//也缓存初始化
                 state.workSocket = sockListen.EndAccept(ar);
-                string strRemote = state.workSocket.RemoteEndPoint.ToString();
+                string strRemote = state.strRemote = state.workSocket.RemoteEndPoint.ToString();
                 lock (objLock)
                 {
                     _SocketList.Add(state.workSocket);
@@ -352,7 +353,7 @@ namespace weldeTo.weldeTo.MySocket
                         revQueue.Enqueue(revPackage);
                     }
                     //继续开始下一个接收
-                    state = new StateObject(bufferSize);
+                    state = new StateObject(bufferSize) { strRemote = state.strRemote };
                     state.workSocket = revPackage.socket;
                     state.workSocket.BeginReceive(state.buffer, 0, bufferSize, SocketFlags.None, new AsyncCallback(ReadCallback), state);
                 }
@@ -404,7 +405,7 @@ namespace weldeTo.weldeTo.MySocket
                     // Repeats the disconnect cleanup for a receive that failed, but reports it
                     // through TcpExMsg instead of TcpClose.
                     state = (StateObject)ar.AsyncState;
-                    string strRemoteIP = state.workSocket.RemoteEndPoint.ToString();
+                    string strRemoteIP = state.strRemote;
                     lock (objLock)
                     {
                         _SocketList.Remove(state.workSocket);

@@ -31,12 +31,14 @@ namespace Tests.MySocket
             var atClient = new BlockingCollection<byte[]>();
             var accepted = new BlockingCollection<Socket>();
             var closed = new BlockingCollection<string>();
+            var dropped = new BlockingCollection<RevMsg>();
             var started = new ManualResetEvent(false);
 
             TcpServer server = new TcpServer("127.0.0.1", 19001);
             server.TcpAccept += (s, e) => accepted.Add(e.socket);
             server.TcpClose += (s, e) => closed.Add(e.strIP);
             server.TcpRevMsg += (s, e) => atServer.Add(e.RevByte);
+            server.TcpExMsg += (s, e) => dropped.Add(e);
             server.TcpStar();
 
             myTcpClient client = new myTcpClient("127.0.0.1", 19001);
@@ -71,6 +73,17 @@ namespace Tests.MySocket
 
                 client.TcpDispose();
                 Assert.NotNull(Take(closed));
+
+                // 客户端复位连接: 服务端报告并移除它
+                Socket reset = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
+                reset.Connect(IPAddress.Loopback, 19001);
+                string from = reset.LocalEndPoint.ToString();
+                Take(accepted);
+                reset.LingerState = new LingerOption(true, 0);
+                reset.Close();
+                RevMsg drop = Take(dropped);
+                Assert.Equal(from, drop.strIP);
+                Assert.DoesNotContain(drop.socket, server.SocketList);
             }
             finally
             {
