@@ -38,6 +38,7 @@ namespace weldeTo.weldeTo.MySocket
         private object objLock = new object();                   //保护通讯用SOCE连接列表
         private object QueueLock = new object();                 //保护DATA队列
         GroupPackage groupPackage;//解析数据包
+        private Socket sockTcp;//监听套接字, TcpDispose 关闭
 
        
         public TcpServer(string strIp, int iPort)
@@ -95,7 +96,7 @@ namespace weldeTo.weldeTo.MySocket
                     ip = IPAddress.Parse(strTcpIp);
                 }
                 IPEndPoint myTcpPoint = new IPEndPoint(ip, TcpPort);
-                Socket sockTcp = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
+                sockTcp = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
 
                 sockTcp.Bind(myTcpPoint);//将套接字和IP地址与端口绑定
                 sockTcp.Listen(MaxConn);//开始侦听，设置最大连接数
@@ -244,7 +245,7 @@ namespace weldeTo.weldeTo.MySocket
             }
             catch (Exception err)
             {
-                AcceptStar(_sockTcp);
+                if (bClose) AcceptStar(_sockTcp);
                 Logger.Trace(err);
             }
         }
@@ -629,12 +630,13 @@ namespace weldeTo.weldeTo.MySocket
         #endregion
 
         /// <summary>
-        /// Stops the worker loop, closes every client and empties the list and queue; the listening
-        /// socket is not closed here.
+        /// Stops the worker loop, closes the listening socket and every client and empties the list
+        /// and queue.
         /// </summary>
         public void TcpDispose()
         {
             bClose = false;
+            if (sockTcp != null) sockTcp.Close();
             if (_SocketList != null)
             {
                 // Iterating a copy lets sockets close while receive callbacks remove them from

@@ -84,6 +84,13 @@ namespace Tests.MySocket
                 RevMsg drop = Take(dropped);
                 Assert.Equal(from, drop.strIP);
                 Assert.DoesNotContain(drop.socket, server.SocketList);
+
+                // 停止后端口空出, 新服务端能再监听
+                server.TcpDispose();
+                server = new TcpServer("127.0.0.1", 19001);
+                server.TcpStart += (s, e) => started.Set();
+                server.TcpStar();
+                Assert.True(started.WaitOne(0));
             }
             finally
             {
