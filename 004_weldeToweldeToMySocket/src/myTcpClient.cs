@@ -189,15 +189,12 @@ namespace weldeTo.weldeTo.MySocket
                 // raising TcpExMsg.
                 ListenSocket.EndConnect(ar);//连接失败时抛出异常
 
-                // The connected flag is set, and the queue worker started, only when a TcpStart
-                // handler is attached. Without one, CheckDataQueue never runs and both send
-                // methods skip sending.
+                _TcpConYN = true;
+                // The worker loops while _TcpConYN is true, so it must start after the flag is
+                // set.
+                ThreadPool.QueueUserWorkItem(CheckDataQueue);//检测队列
                 if (TcpStart != null)
                 {
-                    _TcpConYN = true;
-                    // The worker loops while _TcpConYN is true, so it must start after the flag is
-                    // set.
-                    ThreadPool.QueueUserWorkItem(CheckDataQueue);//检测队列
                     RevMsg revMsg = new RevMsg();
                     switch (iLanguageType)
                     {

@@ -42,11 +42,10 @@ namespace Tests.MySocket
             server.TcpStar();
 
             myTcpClient client = new myTcpClient("127.0.0.1", 19001);
-            client.TcpStart += (s, e) => started.Set();
             client.TcpRevMsg += (s, e) => atClient.Add(e.RevByte);
-            client.TcpConn();
-            Assert.True(started.WaitOne(5000));
+            client.TcpConn(); // 不处理 TcpStart 也要连上
             Socket peer = Take(accepted);
+            Assert.True(SpinWait.SpinUntil(() => client.TcpConYN, 5000));
 
             byte[] first = ByteBase.SnedByte(0x72, "13800000001", new byte[] { 1, 0, 0 });
             byte[] second = ByteBase.SnedByte(0xfe, "13800000001");
