@@ -571,17 +571,11 @@ namespace weldeTo.weldeTo.MySocket
                 {
                     if (temp_1.TryGetValue(strSim, out sock_User))
                     {
-                        if (!sock_User.Contains(sock))
+                        sock_User.Remove(sock);
+                        if (sock_User.Count == 0)
                         {
-                            sock_User.Add(sock);
-                            temp_1[strSim] = sock_User;
+                            temp_1.Remove(strSim);
                         }
-                    }
-                    else
-                    {
-                        sock_User = new List<Socket>();
-                        sock_User.Add(sock);
-                        temp_1.Add(strSim, sock_User);
                     }
 
                     this.SendCmd[bytCmd] = temp_1;

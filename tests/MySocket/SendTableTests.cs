@@ -27,6 +27,11 @@ namespace Tests.MySocket
             Assert.False(user.Add(0x72, "S1", b));
             Assert.False(user.Add(0x72, "S1", a));
             Assert.True(user.Add(0x72, "S2", a));
+            user.Remove(0x72, "S1", a);
+            user.Remove(0x72, "S1", b);
+            user.Remove(0x72, "S3", a);
+            Assert.True(user.Add(0x72, "S1", b)); // 全部移除后重新转发
+            Assert.True(user.Add(0x72, "S3", a));
         }
 
         [Fact]
