@@ -137,12 +137,9 @@ namespace weldeTo.weldeTo.MySocket
                 // Enqueued without a lock while CheckDataQueue dequeues on another thread.
                 revQueue.Enqueue(revMsg);
 
-                // A new receive is posted only after a non-empty datagram.
-                if (bufCount > 0)
-                {
-                    revData = new byte[bufferSize];
-                    _sockUdp.BeginReceiveFrom(revData, 0, this.bufferSize, SocketFlags.None, ref senderIP, receiveCallback, _sockUdp);
-                }
+                // A new receive is posted after every datagram, an empty one too.
+                revData = new byte[bufferSize];
+                _sockUdp.BeginReceiveFrom(revData, 0, this.bufferSize, SocketFlags.None, ref senderIP, receiveCallback, _sockUdp);
             }
             catch (Exception ex)
             {

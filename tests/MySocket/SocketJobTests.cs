@@ -111,8 +111,10 @@ namespace Tests.MySocket
             using (UdpClient client = new UdpClient(new IPEndPoint(IPAddress.Loopback, 0)))
             {
                 client.Client.ReceiveTimeout = 5000;
-                client.Send(new byte[] { 1, 2, 3 }, 3, new IPEndPoint(IPAddress.Loopback, 19002));
+                client.Send(new byte[0], 0, new IPEndPoint(IPAddress.Loopback, 19002));
                 IPEndPoint from = null;
+                Assert.Empty(client.Receive(ref from)); // 空数据报之后仍接收
+                client.Send(new byte[] { 1, 2, 3 }, 3, new IPEndPoint(IPAddress.Loopback, 19002));
                 Assert.Equal(new byte[] { 3, 2, 1 }, client.Receive(ref from));
                 Assert.Equal(19002, from.Port);
             }
