@@ -27,6 +27,7 @@ namespace weldeTo.weldeTo.MySocket
         private int bufferSize = 1024;//缓存区大小
         private byte[] revData;//数据缓存区
         Queue<RevMsg> revQueue;
+        private object QueueLock = new object();//保护队列
 
         /// <summary>
         /// 初始化UdpServer对象，并注册事件
@@ -134,8 +135,10 @@ namespace weldeTo.weldeTo.MySocket
                 revMsg.strPort = clientEP.Port.ToString();
                 revMsg.RevByte = tempbytes;
                 revMsg.iRev = bufCount;
-                // Enqueued without a lock while CheckDataQueue dequeues on another thread.
-                revQueue.Enqueue(revMsg);
+                lock (QueueLock)
+                {
+                    revQueue.Enqueue(revMsg);
+                }
 
                 // A new receive is posted after every datagram, an empty one too.
                 revData = new byte[bufferSize];
@@ -191,7 +194,10 @@ namespace weldeTo.weldeTo.MySocket
                 while (revQueue.Count > 0)
                 {
                     RevMsg revMsg = new RevMsg();
-                    revMsg = revQueue.Dequeue();
+                    lock (QueueLock)
+                    {
+                        revMsg = revQueue.Dequeue();
+                    }
 
                     if (revMsg != null)
                     {
