@@ -38,6 +38,7 @@ namespace weldeTo.weldeTo.MySocket
         private object objLock = new object();                   //保护通讯用SOCE连接列表
         private object QueueLock = new object();                 //保护DATA队列
         GroupPackage groupPackage;//解析数据包
+        private Socket sockTcp;//监听套接字, TcpDispose 关闭
 
        
         public TcpServer(string strIp, int iPort)
@@ -95,7 +96,7 @@ namespace weldeTo.weldeTo.MySocket
                     ip = IPAddress.Parse(strTcpIp);
                 }
                 IPEndPoint myTcpPoint = new IPEndPoint(ip, TcpPort);
-                Socket sockTcp = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
+                sockTcp = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
 
                 sockTcp.Bind(myTcpPoint);//将套接字和IP地址与端口绑定
                 sockTcp.Listen(MaxConn);//开始侦听，设置最大连接数
@@ -244,7 +245,7 @@ namespace weldeTo.weldeTo.MySocket
             }
             catch (Exception err)
             {
-                AcceptStar(_sockTcp);
+                if (bClose) AcceptStar(_sockTcp);
                 Logger.Trace(err);
             }
         }
@@ -256,6 +257,7 @@ namespace weldeTo.weldeTo.MySocket
         {
             public Byte[] buffer;    //数据缓存  
             public Socket workSocket; //客户端连接
+            public string strRemote; //客户端地址, 接收失败后 RemoteEndPoint 已读不到
 
             /// <summary>
             /// 根据映射时设的预定义包大小设定缓存区
@@ -282,7 +284,7 @@ namespace weldeTo.weldeTo.MySocket
 
                 StateObject state = new StateObject(bufferSize);//初始化一个回调的对象实例//也缓存初始化
                 state.workSocket = sockListen.EndAccept(ar);
-                string strRemote = state.workSocket.RemoteEndPoint.ToString();
+                string strRemote = state.strRemote = state.workSocket.RemoteEndPoint.ToString();
                 lock (objLock)
                 {
                     _SocketList.Add(state.workSocket);
@@ -352,7 +354,7 @@ namespace weldeTo.weldeTo.MySocket
                         revQueue.Enqueue(revPackage);
                     }
                     //继续开始下一个接收
-                    state = new StateObject(bufferSize);
+                    state = new StateObject(bufferSize) { strRemote = state.strRemote };
                     state.workSocket = revPackage.socket;
                     state.workSocket.BeginReceive(state.buffer, 0, bufferSize, SocketFlags.None, new AsyncCallback(ReadCallback), state);
                 }
@@ -404,7 +406,7 @@ namespace weldeTo.weldeTo.MySocket
                     // Repeats the disconnect cleanup for a receive that failed, but reports it
                     // through TcpExMsg instead of TcpClose.
                     state = (StateObject)ar.AsyncState;
-                    string strRemoteIP = state.workSocket.RemoteEndPoint.ToString();
+                    string strRemoteIP = state.strRemote;
                     lock (objLock)
                     {
                         _SocketList.Remove(state.workSocket);
@@ -628,12 +630,13 @@ namespace weldeTo.weldeTo.MySocket
         #endregion
 
         /// <summary>
-        /// Stops the worker loop, closes every client and empties the list and queue; the listening
-        /// socket is not closed here.
+        /// Stops the worker loop, closes the listening socket and every client and empties the list
+        /// and queue.
         /// </summary>
         public void TcpDispose()
         {
             bClose = false;
+            if (sockTcp != null) sockTcp.Close();
             if (_SocketList != null)
             {
                 // Iterating a copy lets sockets close while receive callbacks remove them from

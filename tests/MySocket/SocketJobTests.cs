@@ -31,20 +31,21 @@ namespace Tests.MySocket
             var atClient = new BlockingCollection<byte[]>();
             var accepted = new BlockingCollection<Socket>();
             var closed = new BlockingCollection<string>();
+            var dropped = new BlockingCollection<RevMsg>();
             var started = new ManualResetEvent(false);
 
             TcpServer server = new TcpServer("127.0.0.1", 19001);
             server.TcpAccept += (s, e) => accepted.Add(e.socket);
             server.TcpClose += (s, e) => closed.Add(e.strIP);
             server.TcpRevMsg += (s, e) => atServer.Add(e.RevByte);
+            server.TcpExMsg += (s, e) => dropped.Add(e);
             server.TcpStar();
 
             myTcpClient client = new myTcpClient("127.0.0.1", 19001);
-            client.TcpStart += (s, e) => started.Set();
             client.TcpRevMsg += (s, e) => atClient.Add(e.RevByte);
-            client.TcpConn();
-            Assert.True(started.WaitOne(5000));
+            client.TcpConn(); // 不处理 TcpStart 也要连上
             Socket peer = Take(accepted);
+            Assert.True(SpinWait.SpinUntil(() => client.TcpConYN, 5000));
 
             byte[] first = ByteBase.SnedByte(0x72, "13800000001", new byte[] { 1, 0, 0 });
             byte[] second = ByteBase.SnedByte(0xfe, "13800000001");
@@ -71,6 +72,24 @@ namespace Tests.MySocket
 
                 client.TcpDispose();
                 Assert.NotNull(Take(closed));
+
+                // 客户端复位连接: 服务端报告并移除它
+                Socket reset = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
+                reset.Connect(IPAddress.Loopback, 19001);
+                string from = reset.LocalEndPoint.ToString();
+                Take(accepted);
+                reset.LingerState = new LingerOption(true, 0);
+                reset.Close();
+                RevMsg drop = Take(dropped);
+                Assert.Equal(from, drop.strIP);
+                Assert.DoesNotContain(drop.socket, server.SocketList);
+
+                // 停止后端口空出, 新服务端能再监听
+                server.TcpDispose();
+                server = new TcpServer("127.0.0.1", 19001);
+                server.TcpStart += (s, e) => started.Set();
+                server.TcpStar();
+                Assert.True(started.WaitOne(0));
             }
             finally
             {
@@ -92,8 +111,10 @@ namespace Tests.MySocket
             using (UdpClient client = new UdpClient(new IPEndPoint(IPAddress.Loopback, 0)))
             {
                 client.Client.ReceiveTimeout = 5000;
-                client.Send(new byte[] { 1, 2, 3 }, 3, new IPEndPoint(IPAddress.Loopback, 19002));
+                client.Send(new byte[0], 0, new IPEndPoint(IPAddress.Loopback, 19002));
                 IPEndPoint from = null;
+                Assert.Empty(client.Receive(ref from)); // 空数据报之后仍接收
+                client.Send(new byte[] { 1, 2, 3 }, 3, new IPEndPoint(IPAddress.Loopback, 19002));
                 Assert.Equal(new byte[] { 3, 2, 1 }, client.Receive(ref from));
                 Assert.Equal(19002, from.Port);
             }
