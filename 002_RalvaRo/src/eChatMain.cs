@@ -2085,7 +2085,7 @@ namespace RalvaRo
             args.gid = q.Gid;
             if (q.Result == Constants.E_SUCCESS)
             {
-                List<uint> uidslist = GroupMemberList[args.gid];
+                args.DispatchedUidsList = new List<uint>(q.DispatchedUidsList);
                 foreach (uint uid in q.DispatchedUidsList)
                 {
                     if (uids == "") uids = uid.ToString();

@@ -171,6 +171,9 @@ namespace Tests.RalvaRo
         [Fact]
         public void J11_Dispatch_pulls_members_into_a_group()
         {
+            Assert.True(chat.Dispatch(12, "1"));   //12's members were never queried
+            Assert.Equal(new uint[] { 1 }, f.Next<DispatchEventArgs>("OnDispatch").DispatchedUidsList);
+            Assert.Equal(12u, f.Next<CurrentGroupEventArgs>("PushCurrentGroup").Gid);
             Assert.True(chat.Dispatch(10, "2,1"));
             DispatchEventArgs d = f.Next<DispatchEventArgs>("OnDispatch");
             Assert.Equal(Constants.E_SUCCESS, d.result);
