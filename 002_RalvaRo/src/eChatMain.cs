@@ -1216,6 +1216,7 @@ namespace RalvaRo
                 MsgGroup d = new MsgGroup();
                 d = BLL.common.TurnToMsgGroup(g);
                 AddGroupList(d.gid, d);
+                UpdateGroupList.Add(d);
                 //构造json
                 JavaScriptObject jObj1 = new JavaScriptObject();
                 jObj1.Add("gid", d.gid);

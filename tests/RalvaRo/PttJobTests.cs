@@ -163,6 +163,7 @@ namespace Tests.RalvaRo
             Assert.True(chat.TempCall("2"));
             Assert.Equal(new uint[] { 1, 2 }, f.Next<UidsListEventArgs>("OnTempCall").UidsList.OrderBy(x => x));
             CurrentGroupEventArgs e = f.Next<CurrentGroupEventArgs>("PushCurrentGroup");
+            Assert.Equal(e.Gid, f.Next<GroupsChangeEventArgs>("PushGroupsChange").UpdateGroupsList.Single().gid);
             Assert.True(chat.isTempCall);
             Assert.Equal(e.Gid, chat.EnterGroupID);
             Assert.Equal(e.Gid, f.Alice.Wait<CurrentGroup>().Gid);
