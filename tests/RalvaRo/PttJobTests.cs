@@ -46,6 +46,7 @@ namespace Tests.RalvaRo
             Assert.Equal(Constants.E_SUCCESS, ok.result);
             Assert.Equal(1u, chat.MyUser.uid);
             Assert.Equal(10u, chat.MyConf.default_group);
+            Assert.Equal("1.0.0.0", chat.GetVersion());
         }
 
         [Fact]
