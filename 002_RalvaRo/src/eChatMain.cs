@@ -2719,7 +2719,7 @@ namespace RalvaRo
                             heartThread.Join();
                             heartThread = null;
                         }
-                        Application.ExitThread();
+                        if (Application.MessageLoop) Application.ExitThread();
 
                     }
                     catch (Exception)

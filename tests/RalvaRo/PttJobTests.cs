@@ -242,15 +242,18 @@ namespace Tests.RalvaRo
             Assert.True(chat.LoginOut());
             Assert.Equal(Constants.E_SUCCESS, f.Next<ResultEventArgs>("OnLoginOut").result);
             f.Alice.Wait<MembersChanged>(m => m.ChangesList[0].LeftMembersList.Contains(1u));
+            Thread.Sleep(500);
+            Assert.False(f.LoopEnded);   //the logout, answered on the receive thread, leaves the host's loop running
         }
 
         public sealed class Fixture : IDisposable
         {
             public readonly global::PttServer.PttServer Server;
             public readonly eChatMain Chat;
-            readonly System.Windows.Forms.Form ui = new System.Windows.Forms.Form();
+            System.Windows.Forms.Form ui;
             public readonly Peer Alice;
             public string Clip;
+            public bool LoopEnded;
             readonly List<KeyValuePair<string, EventArgs>> events = new List<KeyValuePair<string, EventArgs>>();
 
             public Fixture()
@@ -260,9 +263,10 @@ namespace Tests.RalvaRo
                 Server.Start();
                 //eChatMain and AudioManager sleep in pool work items (mic release, playback); Mono's pool grows slowly
                 ThreadPool.SetMinThreads(16, 16);
-                //eChatMain lives on a thread with a message loop, as in its host: NAudio's devices report to windows of that thread
+                //eChatMain lives on a thread with a message loop, as in its host: NAudio's devices report to windows of that thread;
+                //the first to use Windows Forms, as a host's main thread is
                 ManualResetEvent ready = new ManualResetEvent(false);
-                Thread t = new Thread(() => { IntPtr h = ui.Handle; ready.Set(); System.Windows.Forms.Application.Run(); }) { IsBackground = true };
+                Thread t = new Thread(() => { ui = new System.Windows.Forms.Form(); IntPtr h = ui.Handle; ready.Set(); System.Windows.Forms.Application.Run(); LoopEnded = true; }) { IsBackground = true };
                 t.SetApartmentState(ApartmentState.STA);
                 t.Start();
                 ready.WaitOne();
