@@ -652,6 +652,7 @@ namespace RalvaRo
         {
             try
             {
+                Exit();
                 netchat1 = new NetChat(8000);
                 netchat1.UID = this.MyUser.uid;
                 _audioManager.MyUid = this.MyUser.uid;

@@ -231,6 +231,20 @@ namespace Tests.RalvaRo
                 bob.Join(10);
                 f.Next<MembersChangeEventArgs>("PushMembersChange", m => m.ChangesList[0].joined_members.Contains(3u));
                 Assert.Equal("10", chat.getGroupIdbyUserId("3"));
+                //after J10 and J11 changed group: one voice channel, and bob is heard after ddy talked
+                Assert.Single(Directory.GetDirectories("/proc/self/task").Where(t => File.ReadAllText(t + "/comm") == "NetChat.Receive\n"));
+                Assert.True(f.Ui(() => chat.RequestMic(10)));
+                f.Next<ResultEventArgs>("OnRequestMic");
+                Thread.Sleep(1000);
+                Assert.True(chat.ReleaseMic(10));
+                f.Next<ResultEventArgs>("OnReleaseMic");
+                bob.Send(new RequestMic.Builder().SetGid(10).Build());
+                f.Next<MemberOfGroupEventArgs>("PushMemberGotMic");
+                bob.Voice(Fixture.Speech(0));
+                Thread.Sleep(300);
+                bob.Send(new ReleaseMic.Builder().SetGid(10).Build());
+                f.Next<MemberOfGroupEventArgs>("PushMemberLostMic");
+                Assert.Contains("\"n\":\"bob\"", chat.GetLastRecord(10));
             }
             f.Next<MembersChangeEventArgs>("PushMembersChange", m => m.ChangesList[0].left_members.Contains(3u));
             Assert.Equal("0", chat.getGroupIdbyUserId("3"));
