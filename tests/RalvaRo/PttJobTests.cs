@@ -142,9 +142,16 @@ namespace Tests.RalvaRo
             Assert.False(f.Ui(() => chat.RequestMic(10)));   //a press within 500 ms of the last one is ignored
             Assert.Equal(Constants.E_SUCCESS, f.Next<ResultEventArgs>("OnRequestMic").result);
             f.Alice.Wait<MemberGetMic>(m => m.Uid == 1);
+            Thread.Sleep(1000);
             Assert.True(chat.ReleaseMic(10));
             Assert.Equal(Constants.E_SUCCESS, f.Next<ResultEventArgs>("OnReleaseMic").result);
             f.Alice.Wait<MemberLostMic>(m => m.Uid == 1);
+            //alice hears as many packets as the stored clip has entries, the tail too
+            string clip = chat.GetLastRecord(10).Split('"').SkipWhile(x => x != "f").ElementAt(2);
+            byte[] b = global::RalvaRo.BLL.SqliteHelp.ReadFile(ref clip)[0];
+            int n = 0;
+            for (int p = 0; p < b.Length; p += 4 + BitConverter.ToInt32(b, p)) n++;
+            Assert.Equal(n, f.Alice.Heard());
         }
 
         [Fact]
@@ -362,6 +369,15 @@ namespace Tests.RalvaRo
                 Send(new JoinGroup.Builder().SetGid(gid).Build());
                 Assert.Equal(0, Wait<JoinGroupAck>().Result);
                 Voice(new byte[0]);   //makes the relay know this member's voice address
+            }
+
+            /// <summary>Takes the voice packets relayed to this member so far and counts them.</summary>
+            public int Heard()
+            {
+                int n = 0;
+                IPEndPoint from = null;
+                while (udp.Available > 0) if (udp.Receive(ref from).Length > 12) n++;
+                return n;
             }
 
             public void Voice(byte[] payload)

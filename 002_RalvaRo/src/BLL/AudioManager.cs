@@ -315,7 +315,6 @@ namespace RalvaRo.BLL
                     {
                         break;
                     }
-                    qu_WavInBufferSend.Clear();
                     Thread.Sleep(100);
                 }
 
