@@ -239,7 +239,7 @@ namespace Tests.RalvaRo
                 f.Next<MembersChangeEventArgs>("PushMembersChange", m => m.ChangesList[0].joined_members.Contains(3u));
                 Assert.Equal("10", chat.getGroupIdbyUserId("3"));
                 //after J10 and J11 changed group: one voice channel, and bob is heard after ddy talked
-                Assert.Single(Directory.GetDirectories("/proc/self/task").Where(t => File.ReadAllText(t + "/comm") == "NetChat.Receive\n"));
+                Assert.Single(Directory.GetDirectories("/proc/self/task"), t => File.ReadAllText(t + "/comm") == "NetChat.Receive\n");
                 Assert.True(f.Ui(() => chat.RequestMic(10)));
                 f.Next<ResultEventArgs>("OnRequestMic");
                 Thread.Sleep(1000);
