@@ -652,6 +652,7 @@ namespace RalvaRo
         {
             try
             {
+                Exit();
                 netchat1 = new NetChat(8000);
                 netchat1.UID = this.MyUser.uid;
                 _audioManager.MyUid = this.MyUser.uid;
@@ -1216,6 +1217,7 @@ namespace RalvaRo
                 MsgGroup d = new MsgGroup();
                 d = BLL.common.TurnToMsgGroup(g);
                 AddGroupList(d.gid, d);
+                UpdateGroupList.Add(d);
                 //构造json
                 JavaScriptObject jObj1 = new JavaScriptObject();
                 jObj1.Add("gid", d.gid);
@@ -2085,7 +2087,7 @@ namespace RalvaRo
             args.gid = q.Gid;
             if (q.Result == Constants.E_SUCCESS)
             {
-                List<uint> uidslist = GroupMemberList[args.gid];
+                args.DispatchedUidsList = new List<uint>(q.DispatchedUidsList);
                 foreach (uint uid in q.DispatchedUidsList)
                 {
                     if (uids == "") uids = uid.ToString();
@@ -2718,7 +2720,7 @@ namespace RalvaRo
                             heartThread.Join();
                             heartThread = null;
                         }
-                        Application.ExitThread();
+                        if (Application.MessageLoop) Application.ExitThread();
 
                     }
                     catch (Exception)

@@ -46,6 +46,7 @@ namespace Tests.RalvaRo
             Assert.Equal(Constants.E_SUCCESS, ok.result);
             Assert.Equal(1u, chat.MyUser.uid);
             Assert.Equal(10u, chat.MyConf.default_group);
+            Assert.Equal("1.0.0.0", chat.GetVersion());
         }
 
         [Fact]
@@ -141,9 +142,16 @@ namespace Tests.RalvaRo
             Assert.False(f.Ui(() => chat.RequestMic(10)));   //a press within 500 ms of the last one is ignored
             Assert.Equal(Constants.E_SUCCESS, f.Next<ResultEventArgs>("OnRequestMic").result);
             f.Alice.Wait<MemberGetMic>(m => m.Uid == 1);
+            Thread.Sleep(1000);
             Assert.True(chat.ReleaseMic(10));
             Assert.Equal(Constants.E_SUCCESS, f.Next<ResultEventArgs>("OnReleaseMic").result);
             f.Alice.Wait<MemberLostMic>(m => m.Uid == 1);
+            //alice hears as many packets as the stored clip has entries, the tail too
+            string clip = chat.GetLastRecord(10).Split('"').SkipWhile(x => x != "f").ElementAt(2);
+            byte[] b = global::RalvaRo.BLL.SqliteHelp.ReadFile(ref clip)[0];
+            int n = 0;
+            for (int p = 0; p < b.Length; p += 4 + BitConverter.ToInt32(b, p)) n++;
+            Assert.Equal(n, f.Alice.Heard());
         }
 
         [Fact]
@@ -163,6 +171,7 @@ namespace Tests.RalvaRo
             Assert.True(chat.TempCall("2"));
             Assert.Equal(new uint[] { 1, 2 }, f.Next<UidsListEventArgs>("OnTempCall").UidsList.OrderBy(x => x));
             CurrentGroupEventArgs e = f.Next<CurrentGroupEventArgs>("PushCurrentGroup");
+            Assert.Equal(e.Gid, f.Next<GroupsChangeEventArgs>("PushGroupsChange").UpdateGroupsList.Single().gid);
             Assert.True(chat.isTempCall);
             Assert.Equal(e.Gid, chat.EnterGroupID);
             Assert.Equal(e.Gid, f.Alice.Wait<CurrentGroup>().Gid);
@@ -171,6 +180,9 @@ namespace Tests.RalvaRo
         [Fact]
         public void J11_Dispatch_pulls_members_into_a_group()
         {
+            Assert.True(chat.Dispatch(12, "1"));   //12's members were never queried
+            Assert.Equal(new uint[] { 1 }, f.Next<DispatchEventArgs>("OnDispatch").DispatchedUidsList);
+            Assert.Equal(12u, f.Next<CurrentGroupEventArgs>("PushCurrentGroup").Gid);
             Assert.True(chat.Dispatch(10, "2,1"));
             DispatchEventArgs d = f.Next<DispatchEventArgs>("OnDispatch");
             Assert.Equal(Constants.E_SUCCESS, d.result);
@@ -226,6 +238,20 @@ namespace Tests.RalvaRo
                 bob.Join(10);
                 f.Next<MembersChangeEventArgs>("PushMembersChange", m => m.ChangesList[0].joined_members.Contains(3u));
                 Assert.Equal("10", chat.getGroupIdbyUserId("3"));
+                //after J10 and J11 changed group: one voice channel, and bob is heard after ddy talked
+                Assert.Single(Directory.GetDirectories("/proc/self/task"), t => File.ReadAllText(t + "/comm") == "NetChat.Receive\n");
+                Assert.True(f.Ui(() => chat.RequestMic(10)));
+                f.Next<ResultEventArgs>("OnRequestMic");
+                Thread.Sleep(1000);
+                Assert.True(chat.ReleaseMic(10));
+                f.Next<ResultEventArgs>("OnReleaseMic");
+                bob.Send(new RequestMic.Builder().SetGid(10).Build());
+                f.Next<MemberOfGroupEventArgs>("PushMemberGotMic");
+                bob.Voice(Fixture.Speech(0));
+                Thread.Sleep(300);
+                bob.Send(new ReleaseMic.Builder().SetGid(10).Build());
+                f.Next<MemberOfGroupEventArgs>("PushMemberLostMic");
+                Assert.Contains("\"n\":\"bob\"", chat.GetLastRecord(10));
             }
             f.Next<MembersChangeEventArgs>("PushMembersChange", m => m.ChangesList[0].left_members.Contains(3u));
             Assert.Equal("0", chat.getGroupIdbyUserId("3"));
@@ -237,15 +263,18 @@ namespace Tests.RalvaRo
             Assert.True(chat.LoginOut());
             Assert.Equal(Constants.E_SUCCESS, f.Next<ResultEventArgs>("OnLoginOut").result);
             f.Alice.Wait<MembersChanged>(m => m.ChangesList[0].LeftMembersList.Contains(1u));
+            Thread.Sleep(500);
+            Assert.False(f.LoopEnded);   //the logout, answered on the receive thread, leaves the host's loop running
         }
 
         public sealed class Fixture : IDisposable
         {
             public readonly global::PttServer.PttServer Server;
             public readonly eChatMain Chat;
-            readonly System.Windows.Forms.Form ui = new System.Windows.Forms.Form();
+            System.Windows.Forms.Form ui;
             public readonly Peer Alice;
             public string Clip;
+            public bool LoopEnded;
             readonly List<KeyValuePair<string, EventArgs>> events = new List<KeyValuePair<string, EventArgs>>();
 
             public Fixture()
@@ -255,9 +284,10 @@ namespace Tests.RalvaRo
                 Server.Start();
                 //eChatMain and AudioManager sleep in pool work items (mic release, playback); Mono's pool grows slowly
                 ThreadPool.SetMinThreads(16, 16);
-                //eChatMain lives on a thread with a message loop, as in its host: NAudio's devices report to windows of that thread
+                //eChatMain lives on a thread with a message loop, as in its host: NAudio's devices report to windows of that thread;
+                //the first to use Windows Forms, as a host's main thread is
                 ManualResetEvent ready = new ManualResetEvent(false);
-                Thread t = new Thread(() => { IntPtr h = ui.Handle; ready.Set(); System.Windows.Forms.Application.Run(); }) { IsBackground = true };
+                Thread t = new Thread(() => { ui = new System.Windows.Forms.Form(); IntPtr h = ui.Handle; ready.Set(); System.Windows.Forms.Application.Run(); LoopEnded = true; }) { IsBackground = true };
                 t.SetApartmentState(ApartmentState.STA);
                 t.Start();
                 ready.WaitOne();
@@ -339,6 +369,15 @@ namespace Tests.RalvaRo
                 Send(new JoinGroup.Builder().SetGid(gid).Build());
                 Assert.Equal(0, Wait<JoinGroupAck>().Result);
                 Voice(new byte[0]);   //makes the relay know this member's voice address
+            }
+
+            /// <summary>Takes the voice packets relayed to this member so far and counts them.</summary>
+            public int Heard()
+            {
+                int n = 0;
+                IPEndPoint from = null;
+                while (udp.Available > 0) if (udp.Receive(ref from).Length > 12) n++;
+                return n;
             }
 
             public void Voice(byte[] payload)
