@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -32,7 +33,7 @@ namespace Tests.RalvaRo
         public PttJobTests(Fixture fixture) { f = fixture; chat = fixture.Chat; }
 
         [Fact]
-        public void J01_Login_refuses_a_wrong_password_and_accepts_the_right_one()
+        public void J01LoginRefusesAWrongPasswordAndAcceptsTheRightOne()
         {
             chat.Login("ddy", "wrong");
             LoginEventArgs refused = f.Next<LoginEventArgs>("OnLogin");
@@ -50,7 +51,7 @@ namespace Tests.RalvaRo
         }
 
         [Fact]
-        public void J02_Groups_and_the_department_tree_arrive()
+        public void J02GroupsAndTheDepartmentTreeArrive()
         {
             chat.GetGroups();
             Assert.Equal(new uint[] { 10, 11, 12 }, f.Next<GroupsEventArgs>("OnGetGroups").groups.Select(g => g.gid).OrderBy(x => x));
@@ -61,7 +62,7 @@ namespace Tests.RalvaRo
         }
 
         [Fact]
-        public void J03_Members_and_users_arrive_and_the_json_getters_answer_from_them()
+        public void J03MembersAndUsersArriveAndTheJsonGettersAnswerFromThem()
         {
             chat.QueryMembers("10,11");
             Assert.Equal(2, f.Next<QueryMembersEventArgs>("OnQueryMembers").GroupMemberList.Count);
@@ -77,7 +78,7 @@ namespace Tests.RalvaRo
         }
 
         [Fact]
-        public void J04_Entering_the_default_group_gives_the_mic_relay_and_tells_the_others()
+        public void J04EnteringTheDefaultGroupGivesTheMicRelayAndTellsTheOthers()
         {
             Assert.True(chat.EnterDefaultGroup());
             CurrentGroupEventArgs e = f.Next<CurrentGroupEventArgs>("OnEnterGroup");
@@ -87,7 +88,7 @@ namespace Tests.RalvaRo
         }
 
         [Fact]
-        public void J05_The_holders_voice_is_relayed_and_stored_when_the_mic_is_released()
+        public void J05TheHoldersVoiceIsRelayedAndStoredWhenTheMicIsReleased()
         {
             f.Alice.Send(new RequestMic.Builder().SetGid(10).Build());
             Assert.Equal(2u, f.Next<MemberOfGroupEventArgs>("PushMemberGotMic").Uid);
@@ -106,7 +107,7 @@ namespace Tests.RalvaRo
         }
 
         [Fact]
-        public void J06_A_second_mic_request_while_the_mic_is_held_is_refused()
+        public void J06ASecondMicRequestWhileTheMicIsHeldIsRefused()
         {
             f.Alice.Send(new RequestMic.Builder().SetGid(10).Build());
             f.Next<MemberOfGroupEventArgs>("PushMemberGotMic");
@@ -117,7 +118,7 @@ namespace Tests.RalvaRo
         }
 
         [Fact]
-        public void J07_A_stored_clip_plays_exports_as_wav_and_is_deleted()
+        public void J07AStoredClipPlaysExportsAsWavAndIsDeleted()
         {
             chat.StartPlay(f.Clip);
             Assert.True(global::RalvaRo.BLL.AudioManager.GetInstance().PlayTimeSpan > TimeSpan.Zero);
@@ -127,6 +128,7 @@ namespace Tests.RalvaRo
             chat.ExportFile(f.Clip, dir);
             string wav = Path.Combine(dir, f.Clip.Replace("_10_", "_全体通话组_") + ".wav");   //the group's name for its id
             byte[] bytes = File.ReadAllBytes(wav);
+            Directory.Delete(dir, true);
             Assert.Equal(44 + 5 * 3200, bytes.Length);
             Assert.Equal(Fixture.Speech(4), bytes.Skip(44 + 4 * 3200).ToArray());
 
@@ -135,7 +137,7 @@ namespace Tests.RalvaRo
         }
 
         [Fact]
-        public void J08_Own_mic_request_and_release_reach_the_others()
+        public void J08OwnMicRequestAndReleaseReachTheOthers()
         {
             Thread.Sleep(600);
             Assert.True(f.Ui(() => chat.RequestMic(10)));
@@ -152,10 +154,11 @@ namespace Tests.RalvaRo
             int n = 0;
             for (int p = 0; p < b.Length; p += 4 + BitConverter.ToInt32(b, p)) n++;
             Assert.Equal(n, f.Alice.Heard());
+            Assert.NotEqual(0, n);
         }
 
         [Fact]
-        public void J09_Taking_back_the_mic_tells_the_holder()
+        public void J09TakingBackTheMicTellsTheHolder()
         {
             f.Alice.Send(new RequestMic.Builder().SetGid(10).Build());
             f.Next<MemberOfGroupEventArgs>("PushMemberGotMic");
@@ -166,7 +169,7 @@ namespace Tests.RalvaRo
         }
 
         [Fact]
-        public void J10_A_temp_call_puts_caller_and_called_in_a_temporary_group()
+        public void J10ATempCallPutsCallerAndCalledInATemporaryGroup()
         {
             Assert.True(chat.TempCall("2"));
             Assert.Equal(new uint[] { 1, 2 }, f.Next<UidsListEventArgs>("OnTempCall").UidsList.OrderBy(x => x));
@@ -178,7 +181,7 @@ namespace Tests.RalvaRo
         }
 
         [Fact]
-        public void J11_Dispatch_pulls_members_into_a_group()
+        public void J11DispatchPullsMembersIntoAGroup()
         {
             Assert.True(chat.Dispatch(12, "1"));   //12's members were never queried
             Assert.Equal(new uint[] { 1 }, f.Next<DispatchEventArgs>("OnDispatch").DispatchedUidsList);
@@ -192,27 +195,53 @@ namespace Tests.RalvaRo
         }
 
         [Fact]
-        public void J12_Configuring_audio_and_location_comes_back_as_users_changed()
+        public void J12ConfiguringAudioAndLocationComesBackAsUsersChanged()
         {
             Assert.True(chat.ConfigureUser("2", false));
-            Assert.False(f.Next<UsersChangedEventArgs>("PushUsersChanged").UsersList.Single().audio_enabled);
+            Entity.MsgUser alice = f.Next<UsersChangedEventArgs>("PushUsersChanged").UsersList.Single();
+            Assert.True(!alice.audio_enabled && alice.locationOn);   //only the switch set is sent
             Assert.False(chat.MemberList[2].audio_enabled);
             Assert.False(f.Alice.Wait<Reconfigured>().Conf.AudioEnabled);
 
             Assert.True(chat.ConfigureUserLocation("3", true));
-            Assert.True(f.Next<UsersChangedEventArgs>("PushUsersChanged").UsersList.Single().locationOn);
+            Entity.MsgUser bob = f.Next<UsersChangedEventArgs>("PushUsersChanged").UsersList.Single();
+            Assert.True(bob.locationOn && bob.audio_enabled);
             Assert.Contains("\"locationOn\":true", chat.getMemberByID("3"));
         }
 
         [Fact]
-        public void J13_Work_sheet_text_is_posted()
+        public void J13WorkSheetTextIsPosted()
         {
+            ConcurrentQueue<string> log = new ConcurrentQueue<string>();
+            f.Server.Log = log.Enqueue;
             Assert.True(chat.PostContentText("三号车到东门", "2,3"));
             Assert.Equal(Constants.E_SUCCESS, f.Next<ResultEventArgs>("OnPostWorkSheet").result);
+            Assert.Contains(log, l => l.EndsWith("to 2,3: phone \"\", text \"三号车到东门\", 0 audio bytes"));
         }
 
         [Fact]
-        public void J14_Changing_the_password_returns_its_md5()
+        public void J14AVoiceWorkSheetIsRecordedPlayedBackAndPosted()
+        {
+            ConcurrentQueue<string> log = new ConcurrentQueue<string>();
+            f.Server.Log = log.Enqueue;
+            global::RalvaRo.BLL.AudioManager audio = global::RalvaRo.BLL.AudioManager.GetInstance();
+            f.Ui(() => { chat.PostAudioDataStartRecord(); return true; });
+            Thread.Sleep(1000);
+            f.Ui(() => { chat.PostAudioDataStopRecord(); return true; });
+            Thread.Sleep(300);
+            audio.PlayTimeSpan = TimeSpan.Zero;
+            f.Ui(() => { chat.PlayPostAudioData(); return true; });
+            Assert.True(audio.PlayTimeSpan > TimeSpan.Zero);
+
+            int bytes = audio.PostAudioData.Length;
+            Assert.True(chat.PostAudioData("3"));
+            Assert.Equal(Constants.E_SUCCESS, f.Next<ResultEventArgs>("OnPostWorkSheet").result);
+            Assert.Contains(log, l => l.EndsWith("to 3: phone \"\", text \"\", " + bytes + " audio bytes"));
+            Assert.NotEqual(0, bytes);
+        }
+
+        [Fact]
+        public void J15ChangingThePasswordReturnsItsMd5()
         {
             Assert.True(chat.ChangePassword("ddy123", "ddy456"));
             ChangePasswordEventArgs e = f.Next<ChangePasswordEventArgs>("OnChangePassword");
@@ -221,7 +250,7 @@ namespace Tests.RalvaRo
         }
 
         [Fact]
-        public void J15_Device_volumes_are_set_and_read_back()
+        public void J16DeviceVolumesAreSetAndReadBack()
         {
             Assert.True(chat.MicDevsNum > 0 && chat.PlayDevsNum > 0);
             chat.SetMicVolume(40);
@@ -231,7 +260,7 @@ namespace Tests.RalvaRo
         }
 
         [Fact]
-        public void J16_A_member_that_goes_away_shows_as_left()
+        public void J17AMemberThatGoesAwayShowsAsLeft()
         {
             using (Peer bob = new Peer(f.Server, "bob", "bob123", 3))
             {
@@ -258,7 +287,7 @@ namespace Tests.RalvaRo
         }
 
         [Fact]
-        public void J17_Logout_is_answered_and_the_others_see_it_leave()
+        public void J18LogoutIsAnsweredAndTheOthersSeeItLeave()
         {
             Assert.True(chat.LoginOut());
             Assert.Equal(Constants.E_SUCCESS, f.Next<ResultEventArgs>("OnLoginOut").result);

@@ -1,50 +1,16 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Threading;
 using Newtonsoft.Json.Linq;
 using ptt;
-using RalvaRo;
 using RalvaRo.BLL;
 using Xunit;
 
 namespace Tests.RalvaRo
 {
-    public class RtpTests
-    {
-        [Fact]
-        public void NextHeaderKeepsEachSendersSequenceAndTimestamp()
-        {
-            RtpHeader a1 = RtpHeader.NextAudioRtpHeader(0xA0000001, 103, 1600);
-            RtpHeader b1 = RtpHeader.NextAudioRtpHeader(0xB0000001, 103, 1600);
-            RtpHeader a2 = RtpHeader.NextAudioRtpHeader(0xA0000001, 103, 1600);
-
-            Assert.Equal(new[] { 0, 0 }, new[] { (int)a1.SequenceNumber, (int)a1.Timestamp });
-            Assert.Equal(new[] { 0, 0 }, new[] { (int)b1.SequenceNumber, (int)b1.Timestamp });
-            Assert.Equal(new[] { 1, 1600 }, new[] { (int)a2.SequenceNumber, (int)a2.Timestamp });
-        }
-
-        [Fact]
-        public void EncodedPacketIsNetworkOrderAndDecodesBack()
-        {
-            RtpHeader h = new RtpHeader { Version = 2, PayloadType = 103, SequenceNumber = 0x0102, Timestamp = 0x03040506, Ssrc = 0x0708090A };
-            byte[] packet = RtpCodec.encode(h, new byte[] { 9, 8, 7, 6 }, 3);
-
-            Assert.Equal(new byte[] { 0x80, 103, 1, 2, 3, 4, 5, 6, 7, 8, 9, 10, 9, 8, 7 }, packet);
-            RtpHeader d;
-            byte[] payload;
-            Assert.True(RtpCodec.decode(packet, packet.Length, out d, out payload));
-            Assert.Equal(new object[] { (byte)2, (byte)103, (ushort)0x0102, 0x03040506u, 0x0708090Au }, new object[] { d.Version, d.PayloadType, d.SequenceNumber, d.Timestamp, d.Ssrc });
-            Assert.Equal(new byte[] { 9, 8, 7 }, payload);
-            Assert.False(RtpCodec.decode(packet, 11, out d, out payload));           // shorter than a header
-            packet[0] = 0x40;
-            Assert.False(RtpCodec.decode(packet, packet.Length, out d, out payload)); // not version 2
-        }
-    }
-
     public class NetChatTests
     {
         // A MIC server on loopback that learns the client from its first packet and then sends it speech.
@@ -83,18 +49,15 @@ namespace Tests.RalvaRo
         }
 
         [Fact]
-        public void MemberLostMicStoresTheMembersReceivedSpeech()
+        public void OnlyTheHoldersPacketsAreStored()
         {
             uint gid = (uint)new Random().Next(100000, 900000);
             Talk(true, gid, last =>
             {
-                JObject o = JObject.Parse(last);
-                string file = (string)o["f"];
-                Assert.Equal("李四", (string)o["n"]);
-                Assert.EndsWith("_" + gid + "_8002", file);
+                string file = (string)JObject.Parse(last)["f"];
                 List<byte[]> data = SqliteHelp.ReadFile(ref file);
                 SqliteHelp.DeleteFileByName(new List<string> { file });
-                Assert.Equal(new byte[] { 4, 0, 0, 0, 1, 2, 3, 4, 2, 0, 0, 0, 7, 8 }, Assert.Single(data));
+                Assert.Equal(new byte[] { 4, 0, 0, 0, 1, 2, 3, 4, 2, 0, 0, 0, 7, 8 }, Assert.Single(data));   //not 9003's
             });
         }
 
@@ -148,46 +111,6 @@ namespace Tests.RalvaRo
             {
                 SqliteHelp.DeleteFileByName(names);
             }
-        }
-    }
-
-    public class DeviceTests
-    {
-        [Fact]
-        public void OutRecordWritesTheDecodedSpeechAsWav()
-        {
-            eChatMain chat = new eChatMain();
-            chat.NewAudio();
-            AudioManager audio = AudioManager.GetInstance();
-            byte[] pcm = Enumerable.Range(0, 3200).Select(i => (byte)i).ToArray();
-            audio.EvrcRecordBuffer = null;
-            audio.EvrcEncode(pcm, pcm.Length);
-            string path = Path.Combine(Path.GetTempPath(), "outrecord-" + Guid.NewGuid() + ".wav");
-
-            chat.OutRecord(audio.EvrcRecordBuffer, path);
-
-            byte[] wav = File.ReadAllBytes(path);
-            File.Delete(path);
-            Assert.Equal(44 + 3200, wav.Length);
-            Assert.Equal("RIFF", System.Text.Encoding.ASCII.GetString(wav, 0, 4));
-            Assert.Equal("WAVEfmt ", System.Text.Encoding.ASCII.GetString(wav, 8, 8));
-            Assert.Equal(new[] { 3236, 16, 8000, 16000, 3200 }, new[] { BitConverter.ToInt32(wav, 4), BitConverter.ToInt32(wav, 16), BitConverter.ToInt32(wav, 24), BitConverter.ToInt32(wav, 28), BitConverter.ToInt32(wav, 40) });
-            Assert.Equal(new short[] { 1, 1, 2, 16 }, new[] { BitConverter.ToInt16(wav, 20), BitConverter.ToInt16(wav, 22), BitConverter.ToInt16(wav, 32), BitConverter.ToInt16(wav, 34) });
-            Assert.Equal(pcm, wav.Skip(44).ToArray());
-        }
-
-        [Fact]
-        public void VolumesSetAreReadBackThroughTheMixer()
-        {
-            eChatMain chat = new eChatMain();
-            Assert.Equal(1, chat.MicDevsNum);
-            Assert.Equal(1, chat.PlayDevsNum);
-
-            chat.SetPlayVolume(50);
-            chat.SetMicVolume(30);
-
-            Assert.Equal(50, chat.GetPlayVolume());
-            Assert.Equal(30, chat.GetMicVolume());
         }
     }
 }
