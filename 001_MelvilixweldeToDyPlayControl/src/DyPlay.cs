@@ -84,7 +84,7 @@ namespace Melvilix.weldeTo.DyPlayControl
         
         
         private const string _IID_IDispatch = "{00020400-0000-0000-C000-000000000046}";
-        private const string _IID_IDispatchEx = "{a6ef9860-c720-11d0-9337-00a0c90dcaa9}";
+        private const string _IID_IDispatchEx = "{A6EF9860-C720-11D0-9337-00A0C90DCAA9}";
         private const string _IID_IPersistStorage = "{0000010A-0000-0000-C000-000000000046}";
         private const string _IID_IPersistStream = "{00000109-0000-0000-C000-000000000046}";
         private const string _IID_IPersistPropertyBag = "{37D84F60-42CB-11CE-8135-00AA004BB851}";
@@ -1633,7 +1633,7 @@ namespace Melvilix.weldeTo.DyPlayControl
         public int GetInterfaceSafetyOptions(ref Guid riid, ref int pdwSupportedOptions, ref int pdwEnabledOptions)
         {
             int Rslt = E_FAIL;
-            string strGUID = riid.ToString("B");
+            string strGUID = riid.ToString("B").ToUpper();
             pdwSupportedOptions = INTERFACESAFE_FOR_UNTRUSTED_CALLER | INTERFACESAFE_FOR_UNTRUSTED_DATA;
             switch (strGUID)
             {
@@ -1662,7 +1662,7 @@ namespace Melvilix.weldeTo.DyPlayControl
         public int SetInterfaceSafetyOptions(ref Guid riid, int dwOptionSetMask, int dwEnabledOptions)
         {
             int Rslt = E_FAIL;
-            string strGUID = riid.ToString("B");
+            string strGUID = riid.ToString("B").ToUpper();
             switch (strGUID)
             {
                 case _IID_IDispatch:
