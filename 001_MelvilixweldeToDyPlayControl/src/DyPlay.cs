@@ -909,7 +909,7 @@ namespace Melvilix.weldeTo.DyPlayControl
 						{
                             Directory.CreateDirectory(_strSDPath);
 						}
-						FileStream f = new FileStream(strPath, System.IO.FileMode.Append, System.IO.FileAccess.Write);
+						FileStream f = new FileStream(strPath, iZongPage == 0 ? System.IO.FileMode.Create : System.IO.FileMode.Append, System.IO.FileAccess.Write);
 						byte[] bytX = new byte[i2jzLength - 20 - iNameLength];
 						System.Buffer.BlockCopy(bytData, 23 + iNameLength, bytX, 0, i2jzLength - 20 - iNameLength);
 						//重新设定数据在文件流中的位置

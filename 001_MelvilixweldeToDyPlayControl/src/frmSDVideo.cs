@@ -510,10 +510,10 @@ namespace Melvilix.weldeTo.DyPlayControl
                         //视频下载  
                         if (lvInfo.View == View.Details && lvInfo.SelectedItems.Count > 0)
                         {
-                            // Index must be at least 5 and below Count minus 4, so indexes 0–4 and
-                            // the last four are refused; with 20 files only indexes 5 through 15
-                            // can be downloaded.
-                            if (lvInfo.SelectedItems[0].Index > 4 && lvInfo.SelectedItems[0].Index < lvInfo.Items.Count - 4)
+                            // Index must be at least 4 and below Count minus 4, so the first four
+                            // (indexes 0–3) and the last four are refused; with 20 files only
+                            // indexes 4 through 15 can be downloaded.
+                            if (lvInfo.SelectedItems[0].Index > 3 && lvInfo.SelectedItems[0].Index < lvInfo.Items.Count - 4)
                             {
                                 string strTempPath = lvInfo.SelectedItems[0].SubItems[2].Text.ToString();
                                 byte[] data = System.Text.Encoding.ASCII.GetBytes(strTempPath);

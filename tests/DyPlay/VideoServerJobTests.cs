@@ -118,11 +118,18 @@ namespace Tests.DyPlay
             });
             Assert.Equal(new[] { "10", "11", "12", "13" }, Ui.Run(() => lv.Items.Cast<ListViewItem>().Select(i => i.Text.Substring(17, 2)).ToArray()));
 
-            Ui.Run(() => { Ui.Call(f, "tvPath_NodeMouseClick", tv, Left(dir)); lv.Items[5].Selected = true; });
+            // 前4个不能下载, 第5个可以; 下载两次, 文件仍与终端上的一样
+            Ui.Run(() => { Ui.Call(f, "tvPath_NodeMouseClick", tv, Left(dir)); lv.Items[3].Selected = true; });
             Ui.Click(f, "lvInfo_ItemActivate");
-            Form progress = Ui.Dialog("frmDownPre");
-            Ui.Said("下载完成");
-            string name = "CH01_A1_20261214_130000.h264";
+            Ui.Said("前4个和后4个文件不能下载，请下载其他文件");
+            Form progress = Ui.Control<Form>(f, "fDownPre");
+            for (int n = 1; n <= 2; n++)
+            {
+                Ui.Run(() => lv.Items[4].Selected = true);
+                Ui.Click(f, "lvInfo_ItemActivate");
+                Ui.WaitFor(() => Ui.Messages.Count(m => m == "下载完成") == n && !progress.Visible, "download " + n);
+            }
+            string name = "CH01_A1_20261214_120000.h264";
             byte[] served = File.ReadAllBytes(Path.Combine(Ui.Sd, "sd1", "vdvr", "20261214", name));
             Ui.WaitFor(() => File.Exists(Path.Combine(down, name)) && File.ReadAllBytes(Path.Combine(down, name)).SequenceEqual(served), "downloaded file");
             Assert.Equal((served.Length + Terminal.DownloadPage - 1) / Terminal.DownloadPage, Ui.Run(() => Ui.Control<ProgressBar>(progress, "pbrDown").Maximum));
