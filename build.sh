@@ -1,6 +1,7 @@
 #!/bin/bash
 # Builds everything (the native stand-ins in stubs/ too) and runs the tests under Xvfb
-# (-noshadow: Mono finds the native stand-ins beside the assemblies in bin/).
+# (-noshadow: Mono finds the native stand-ins beside the assemblies in bin/; -noreset: an Xvfb that
+# resets between clients sometimes refused the test process its display).
 # bash build.sh          build and test
 # bash build.sh --no-test   build only
 set -e
@@ -20,7 +21,7 @@ runner=$(ls ~/.nuget/packages/xunit.runner.console/2.9.3/tools/net472/xunit.cons
 # do not hold up another's.
 status=0; rm -f bin/results-*.xml
 for part in MySocket DyPlay RalvaRo; do
-    xvfb-run -a -s "-screen 0 1280x1024x24" mono "$runner" bin/Tests.dll -namespace Tests.$part \
+    xvfb-run -a -s "-screen 0 1280x1024x24 -noreset" mono "$runner" bin/Tests.dll -namespace Tests.$part \
         -parallel none -noshadow -appdomains denied -xml bin/results-$part.xml || status=$?
 done
 python3 - <<'PY'

@@ -276,6 +276,7 @@ namespace Tests.RalvaRo
                 f.Next<ResultEventArgs>("OnReleaseMic");
                 bob.Send(new RequestMic.Builder().SetGid(10).Build());
                 f.Next<MemberOfGroupEventArgs>("PushMemberGotMic");
+                Thread.Sleep(200);   //eChatMain raises PushMemberGotMic before it tells NetChat who speaks
                 bob.Voice(Fixture.Speech(0));
                 Thread.Sleep(300);
                 bob.Send(new ReleaseMic.Builder().SetGid(10).Build());
