@@ -127,7 +127,8 @@ namespace Tests.DyPlay
             {
                 Ui.Run(() => lv.Items[4].Selected = true);
                 Ui.Click(f, "lvInfo_ItemActivate");
-                Ui.WaitFor(() => Ui.Messages.Count(m => m == "下载完成") == n && !progress.Visible, "download " + n);
+                // 不经界面线程轮询: 经 Invoke 轮询时, 第二次下载偶尔停在接收线程的"下载完成"消息框前
+                Assert.True(System.Threading.SpinWait.SpinUntil(() => Ui.Messages.Count(m => m == "下载完成") == n && !progress.Visible, 15000), "download " + n);
             }
             string name = "CH01_A1_20261214_120000.h264";
             byte[] served = File.ReadAllBytes(Path.Combine(Ui.Sd, "sd1", "vdvr", "20261214", name));
