@@ -118,20 +118,18 @@ namespace Tests.DyPlay
             });
             Assert.Equal(new[] { "10", "11", "12", "13" }, Ui.Run(() => lv.Items.Cast<ListViewItem>().Select(i => i.Text.Substring(17, 2)).ToArray()));
 
-            // 前4个不能下载, 第5个可以; 下载两次, 文件仍与终端上的一样
+            // 前4个不能下载, 第5个可以; 再次下载时文件仍与终端上的一样 (先前的下载留下了一个文件)
+            string name = "CH01_A1_20261214_120000.h264";
+            byte[] served = File.ReadAllBytes(Path.Combine(Ui.Sd, "sd1", "vdvr", "20261214", name));
+            Directory.CreateDirectory(down);
+            File.WriteAllBytes(Path.Combine(down, name), served.Take(5000).ToArray());
             Ui.Run(() => { Ui.Call(f, "tvPath_NodeMouseClick", tv, Left(dir)); lv.Items[3].Selected = true; });
             Ui.Click(f, "lvInfo_ItemActivate");
             Ui.Said("前4个和后4个文件不能下载，请下载其他文件");
-            Form progress = Ui.Control<Form>(f, "fDownPre");
-            for (int n = 1; n <= 2; n++)
-            {
-                Ui.Run(() => lv.Items[4].Selected = true);
-                Ui.Click(f, "lvInfo_ItemActivate");
-                // 不经界面线程轮询: 经 Invoke 轮询时, 第二次下载偶尔停在接收线程的"下载完成"消息框前
-                Assert.True(System.Threading.SpinWait.SpinUntil(() => Ui.Messages.Count(m => m == "下载完成") == n && !progress.Visible, 15000), "download " + n);
-            }
-            string name = "CH01_A1_20261214_120000.h264";
-            byte[] served = File.ReadAllBytes(Path.Combine(Ui.Sd, "sd1", "vdvr", "20261214", name));
+            Ui.Run(() => lv.Items[4].Selected = true);
+            Ui.Click(f, "lvInfo_ItemActivate");
+            Form progress = Ui.Dialog("frmDownPre");
+            Ui.Said("下载完成");
             Ui.WaitFor(() => File.Exists(Path.Combine(down, name)) && File.ReadAllBytes(Path.Combine(down, name)).SequenceEqual(served), "downloaded file");
             Assert.Equal((served.Length + Terminal.DownloadPage - 1) / Terminal.DownloadPage, Ui.Run(() => Ui.Control<ProgressBar>(progress, "pbrDown").Maximum));
             Ui.Run(() => f.Close());
