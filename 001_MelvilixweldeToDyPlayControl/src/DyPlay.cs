@@ -289,6 +289,7 @@ namespace Melvilix.weldeTo.DyPlayControl
                     }
                     timer1.Enabled = false;
                     tcpClient.TcpDispose();
+                    bDVR = false;
                     DyVdvrAPI.uninit(32);
                     tcpClient = null;
                 }

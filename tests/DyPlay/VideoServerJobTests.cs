@@ -251,8 +251,9 @@ namespace Tests.DyPlay
 
             Ui.Run(() => Ui.Play.DyPlayClose());
             Assert.Null(Item("tcpClient"));
+            Assert.False((bool)Item("bDVR"));
             Ui.WaitFor(() => Ui.ServerLog.Any(l => l.EndsWith("断开连接")), "server sees the client leave");
-            System.Threading.Thread.Sleep(1000);   //the closed client's own disconnect event (bDVR = false) comes after the server's
+            System.Threading.Thread.Sleep(1000);   //the closed client's own disconnect event, when it comes, comes after the server's and would clear bDVR again after a quick reconnect
             Ui.Connect();
         }
     }
