@@ -9,7 +9,7 @@
  *  - waveIn fills each added buffer with silence at the format's byte rate, marks it done and
  *    reports MM_WIM_DATA;
  *  - the mixer has a speaker line and a microphone line, each with a volume and a mute control,
- *    whose values are kept in memory; waveOutSetVolume keeps the wave output volume.
+ *    whose values are kept in memory; waveOutSetVolume accepts the wave output volume.
  * Reports go the way the device was opened: CALLBACK_FUNCTION calls the function on the device's
  * own thread; CALLBACK_WINDOW hands the message to the window, as Windows posts it, through
  * Mono's Windows Forms (XplatUI.PostMessage, which queues it for the window's thread and wakes
@@ -364,8 +364,7 @@ unsigned waveOutRestart(void *h) { return set_running(h, 1); }
 unsigned waveOutReset(void *h) { return reset(h); }
 unsigned waveOutClose(void *h) { return close_device(h); }
 
-static DWORD wave_out_volume = 0xFFFFFFFF;   /* low word left, high word right */
-unsigned waveOutSetVolume(void *h, DWORD volume) { wave_out_volume = volume; return MMSYSERR_NOERROR; }
+unsigned waveOutSetVolume(void *h, DWORD volume) { return MMSYSERR_NOERROR; }
 
 unsigned waveInGetNumDevs(void) { return 1; }
 unsigned waveInOpen(void **ph, DWORD_PTR id, const WAVEFORMATEX *fmt, DWORD_PTR cb, DWORD_PTR inst, DWORD flags)
