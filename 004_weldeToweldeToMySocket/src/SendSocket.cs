@@ -134,7 +134,7 @@ namespace weldeTo.weldeTo.MySocket
             {
                 if (SimSockList.TryGetValue(strSim,out listSocket))
                 {
-                    return listSocket;
+                    return new List<Socket>(listSocket);//副本: 调用方在锁外遍历
                 }
                 else
                 {
@@ -360,7 +360,7 @@ namespace weldeTo.weldeTo.MySocket
                 SendSimSock sendSimSock;
                 if (SendCmdList.TryGetValue(bytCmd,out sendSimSock))
                 {
-                    // Returns the live inner list, not a copy, so the caller reads it outside this
+                    // Returns a copy of the inner list, so the caller can read it outside this
                     // lock.
                     return sendSimSock.Contains(strSim);
                 }

@@ -59,8 +59,10 @@ namespace Tests.MySocket
             cmd.Add(0x72, "S1", a);
             cmd.Add(0x72, "S1", b);
             cmd.Add(0x80, "S2", a);
+            var handedOut = cmd.Contains(0x72, "S1");
             cmd.Remove(a);
             Assert.Equal(new[] { b }, cmd.Contains(0x72, "S1"));
+            Assert.Equal(new[] { a, b }, handedOut); // 交出的列表不随表改变, 调用方可在锁外遍历
             Assert.Null(cmd.Contains(0x80, "S2"));
             Assert.Equal(1, cmd.Count());
 
