@@ -105,7 +105,9 @@ namespace Tests.MySocket
             server.UdpRevMsg += (s, e) =>
                 server.UdpSend(e.RevByte.Reverse().ToArray(), new IPEndPoint(IPAddress.Parse(e.strIP), int.Parse(e.strPort)));
             bool listening = false;
+            int errors = 0;
             server.UdpStart += (s, e) => listening = true;
+            server.UdpExMsg += (s, e) => Interlocked.Increment(ref errors);
             server.UdpListen();
             Assert.True(listening);
             using (UdpClient client = new UdpClient(new IPEndPoint(IPAddress.Loopback, 0)))
@@ -119,6 +121,8 @@ namespace Tests.MySocket
                 Assert.Equal(19002, from.Port);
             }
             server.UdpClose();
+            Thread.Sleep(300);
+            Assert.InRange(errors, 0, 1); // 关闭后不再对已关闭的套接字反复重试接收
         }
     }
 }
