@@ -28,6 +28,7 @@ namespace weldeTo.weldeTo.MySocket
         private byte[] revData;//数据缓存区
         Queue<RevMsg> revQueue;
         private object QueueLock = new object();//保护队列
+        private bool bListen;//UdpClose 后队列线程退出
 
         /// <summary>
         /// 初始化UdpServer对象，并注册事件
@@ -90,6 +91,7 @@ namespace weldeTo.weldeTo.MySocket
                     UdpStart(this, revMsg);
                 }
                 // The queue worker starts before the first receive is posted.
+                bListen = true;
                 ThreadPool.QueueUserWorkItem(CheckDataQueue);
                 _sockUdp.BeginReceiveFrom(revData, 0, this.bufferSize, SocketFlags.None, ref senderIP, receiveCallback, _sockUdp);
             }
@@ -186,7 +188,7 @@ namespace weldeTo.weldeTo.MySocket
 
         private void CheckDataQueue(object sender)//检测缓存队列
         {
-            while (true)
+            while (bListen)
             {
                 // Polls every 100 ms, so a datagram can wait up to about that long before
                 // UdpRevMsg runs.
@@ -240,6 +242,7 @@ namespace weldeTo.weldeTo.MySocket
 
         public void UdpClose()
         {
+            bListen = false;
             if (_sockUdp != null)
             {
                 // Closing the socket ends the pending receive, and its callback then reports an
