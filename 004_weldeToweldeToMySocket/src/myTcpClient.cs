@@ -303,6 +303,7 @@ namespace weldeTo.weldeTo.MySocket
             catch (SocketException ex)
             {
                 _TcpConYN = false;
+                _sockTcp.Close();//TcpDispose 只关闭已连接的套接字
                 if (TcpExMsg != null)
                 {
                     RevMsg revMsg = new RevMsg();
