@@ -134,6 +134,7 @@ namespace weldeTo.weldeTo.MySocket
             }
             catch (SocketException se)
             {
+                if (sockTcp != null) sockTcp.Close();//绑定或监听失败, 释放监听套接字
                 switch (se.ErrorCode)
                 {
                     // WSAEADDRINUSE: another socket already holds the port.
@@ -537,7 +538,9 @@ namespace weldeTo.weldeTo.MySocket
             {
                 // Only sockets still in the connection list are sent to; a null or already removed
                 // socket is silently ignored.
-                if (tcpSocket != null && _SocketList.Contains(tcpSocket))
+                bool bConn;
+                lock (objLock) { bConn = _SocketList.Contains(tcpSocket); }
+                if (tcpSocket != null && bConn)
                 {
                     // Synchronous send that blocks the caller until the data is handed to the
                     // stack.
@@ -561,7 +564,9 @@ namespace weldeTo.weldeTo.MySocket
         {
             try
             {
-                if (tcpSocket != null && _SocketList.Contains(tcpSocket))
+                bool bConn;
+                lock (objLock) { bConn = _SocketList.Contains(tcpSocket); }
+                if (tcpSocket != null && bConn)
                 {
                     // Fire-and-forget send; a failure is only swallowed or logged in SendCallback
                     // and never reaches the caller.
@@ -600,7 +605,9 @@ namespace weldeTo.weldeTo.MySocket
         //关闭单个连接
         public void TcpC(Socket TempSocket)
         {
-            if (_SocketList != null && _SocketList.Contains(TempSocket))
+            bool bConn = false;
+            if (_SocketList != null) lock (objLock) { bConn = _SocketList.Contains(TempSocket); }
+            if (bConn)
             {
                 try
                 {
@@ -641,7 +648,8 @@ namespace weldeTo.weldeTo.MySocket
             {
                 // Iterating a copy lets sockets close while receive callbacks remove them from
                 // _SocketList.
-                List<Socket> listClose = new List<Socket>(_SocketList);//创建列表快照
+                List<Socket> listClose;
+                lock (objLock) { listClose = new List<Socket>(_SocketList); }//创建列表快照
                 foreach (Socket sock in listClose)
                 {
                     //关闭所有sockets
