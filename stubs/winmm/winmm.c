@@ -6,8 +6,9 @@
  * One input, one output and one mixer, no sound hardware:
  *  - waveOut plays each written buffer for as long as its bytes last at the format's byte rate,
  *    then marks it done (WHDR_DONE) and reports MM_WOM_DONE;
- *  - waveIn fills each added buffer with silence at the format's byte rate, marks it done and
- *    reports MM_WIM_DATA;
+ *  - waveIn fills each added buffer, at the format's byte rate, with a sawtooth of 16-bit samples
+ *    (1, 2, ... 1000, 1, 2, ... going on from buffer to buffer), marks it done and reports
+ *    MM_WIM_DATA;
  *  - the mixer has a speaker line and a microphone line, each with a volume and a mute control,
  *    whose values are kept in memory; waveOutSetVolume accepts the wave output volume.
  * Reports go the way the device was opened: CALLBACK_FUNCTION calls the function on the device's
@@ -163,6 +164,7 @@ typedef struct {
     int closing;
     struct timespec due; int due_set;   /* when the oldest queued buffer is done */
     DWORD rate;                         /* bytes per second */
+    unsigned short sample;              /* in: the last sample given */
     DWORD flags;
     DWORD_PTR callback, instance;
     void *domain;                       /* the Mono application domain that opened the device */
@@ -232,7 +234,11 @@ static void *run(void *arg)
                 WAVEHDR *h = d->queue[0];
                 take(d->queue, &d->queued, 0);
                 d->due_set = 0;
-                if (d->is_in) memset(h->lpData, 0, h->dwBufferLength);   /* silence */
+                for (DWORD i = 0; d->is_in && i + 1 < h->dwBufferLength; i += 2) {
+                    d->sample = d->sample % 1000 + 1;
+                    h->lpData[i] = (char)(d->sample & 0xff);
+                    h->lpData[i + 1] = (char)(d->sample >> 8);
+                }
                 finish(d, h, d->is_in ? h->dwBufferLength : 0);
             }
             continue;

@@ -152,9 +152,13 @@ namespace Tests.RalvaRo
             string clip = chat.GetLastRecord(10).Split('"').SkipWhile(x => x != "f").ElementAt(2);
             byte[] b = global::RalvaRo.BLL.SqliteHelp.ReadFile(ref clip)[0];
             int n = 0;
-            for (int p = 0; p < b.Length; p += 4 + BitConverter.ToInt32(b, p)) n++;
+            List<short> pcm = new List<short>();
+            for (int p = 0; p < b.Length; p += 4 + BitConverter.ToInt32(b, p), n++)
+                for (int q = p + 4; q < p + 4 + BitConverter.ToInt32(b, p); q += 2) pcm.Add(BitConverter.ToInt16(b, q));
             Assert.Equal(n, f.Alice.Heard());
             Assert.NotEqual(0, n);
+            //the clip is what the microphone gave (the stand-in's sawtooth 1..1000), with no gap
+            Assert.Equal(0, pcm.Skip(1).Zip(pcm, (s, prev) => s == prev % 1000 + 1).Count(follows => !follows));
         }
 
         [Fact]

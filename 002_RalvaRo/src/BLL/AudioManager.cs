@@ -397,6 +397,7 @@ namespace RalvaRo.BLL
                 // The format is 8000 Hz, 16-bit mono, which is 16000 bytes per second. A 20 ms
                 // capture buffer brings 320 bytes, so ten callbacks fill one 3200-byte (200 ms)
                 // chunk for the encoder.
+                Array.Copy(e.Buffer, 0, tempPostBuf, pcmRecordSize, e.BytesRecorded);
                 pcmRecordSize += e.BytesRecorded;
                 if (pcmRecordSize >= EvrRecordBufferSize)
                 {
@@ -408,7 +409,6 @@ namespace RalvaRo.BLL
                     tempPostBuf = new byte[EvrRecordBufferSize];
                     pcmRecordSize = 0;
                 }
-                Array.Copy(e.Buffer, 0, tempPostBuf, pcmRecordSize, e.BytesRecorded);
 
             }
             catch (Exception ex)
