@@ -281,6 +281,8 @@ namespace RalvaRo
 
         //保存MD5加密获取的密码，用于 重新连接登录时免输入密码。
         private string _myMd5Password = "";
+        //已登录时再次登录：先登出，登出的应答不关闭本对象
+        private bool _reLogin = false;
 
 
         /// <summary>
@@ -305,6 +307,7 @@ namespace RalvaRo
             {
                 if (this.MyUser.uid > 0)
                 {
+                    _reLogin = true;
                     this.LoginOut();
                 }
                 return clientAcObj.Login(userName.Trim(), md5Password);
@@ -1615,7 +1618,8 @@ namespace RalvaRo
             {
                 OnLoginOut(this, args);
             }
-            Dispose();
+            if (_reLogin) _reLogin = false;
+            else Dispose();
         }
         /// <summary>
         /// 处理获取组织机构返回的信息

@@ -48,6 +48,12 @@ namespace Tests.RalvaRo
             Assert.Equal(1u, chat.MyUser.uid);
             Assert.Equal(10u, chat.MyConf.default_group);
             Assert.Equal("1.0.0.0", chat.GetVersion());
+
+            Thread.Sleep(1100);
+            Assert.True(chat.Login("ddy", "ddy123"));   //again while logged in: logs out first, and stays connected
+            Assert.Equal(Constants.E_SUCCESS, f.Next<ResultEventArgs>("OnLoginOut").result);
+            Assert.Equal(Constants.E_SUCCESS, f.Next<LoginEventArgs>("OnLogin").result);
+            Assert.True(chat.isConnected);
         }
 
         [Fact]
