@@ -1446,8 +1446,10 @@ namespace RalvaRo
                 #region 移除
                 foreach (uint item in m.rm_members)
                 {
-
-                    GroupMemberList[gid].Remove(item);
+                    if (GroupMemberList.ContainsKey(gid))
+                    {
+                        GroupMemberList[gid].Remove(item);
+                    }
 
                     //构造json
                     JavaScriptObject jObj1 = new JavaScriptObject();
@@ -1729,7 +1731,7 @@ namespace RalvaRo
         internal void QueryMembersDo(byte[] parserBuf)
         {
             delegateReturn md = new delegateReturn(ReturnGroupMembers);
-            md.BeginInvoke(parserBuf, null, null);
+            md.Invoke(parserBuf);
         }
         private delegate void delegateReturn(byte[] parserBuf);
         private void ReturnGroupMembers(byte[] parserBuf)

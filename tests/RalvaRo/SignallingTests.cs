@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Concurrent;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Threading;
@@ -25,12 +26,20 @@ namespace Tests.RalvaRo
                 chat.PushGroupsChange += (s, e) => events.Add("groups");
                 chat.PushUsersChanged += (s, e) => events.Add("users");
                 chat.PushKickOut += (s, e) => events.Add("kickout " + e.remark);
+                int ackThread = 0, pushThread = 0;
+                chat.OnQueryMembers += (s, e) => { ackThread = Thread.CurrentThread.ManagedThreadId; events.Add("members"); };
+                chat.PushMembersChange += (s, e) => { pushThread = Thread.CurrentThread.ManagedThreadId; events.Add("changes"); };
 
                 byte[] groups = Packet(ptt.push.GroupListChanged.Descriptor.FullName, new ptt.push.GroupListChanged.Builder()
                     .AddUpdateGroups(new ptt.Group.Builder().SetGid(11).SetName("巡逻").SetType(ptt.Group.Types.GroupType.TEMP).Build()).Build().ToByteArray());
                 byte[] users = Packet(ptt.push.UsersChanged.Descriptor.FullName, new ptt.push.UsersChanged.Builder()
                     .AddUsers(new ptt.User.Builder().SetUid(8).SetName("张三").Build()).Build().ToByteArray());
                 byte[] kickout = Packet(ptt.push.Kickout.Descriptor.FullName, new ptt.push.Kickout.Builder().SetReason("维护").Build().ToByteArray());
+                byte[] members = Packet(ptt.rr.QueryMembersAck.Descriptor.FullName, new ptt.rr.QueryMembersAck.Builder().SetResult(0)
+                    .AddMembers(new ptt.rr.QueryMembersAck.Types.GroupMembers.Builder().SetGid(11).AddMembers(new ptt.User.Builder().SetUid(8).SetName("张三").Build()).Build()).Build().ToByteArray());
+                //从未查询过成员的群组 12 移除成员
+                byte[] changes = Packet(ptt.push.MembersChanged.Descriptor.FullName, new ptt.push.MembersChanged.Builder()
+                    .AddChanges(new ptt.push.MembersChanged.Types.MemberChanged.Builder().SetGid(12).AddRmMembers(8).Build()).Build().ToByteArray());
 
                 //两个报文一次写出
                 byte[] both = new byte[groups.Length + users.Length];
@@ -41,15 +50,18 @@ namespace Tests.RalvaRo
                 peer.Write(Sub(kickout, 0, 5));
                 Thread.Sleep(300);
                 peer.Write(Sub(kickout, 5, kickout.Length - 5));
+                //应答和推送一次写出：依次处理
+                peer.Write(members.Concat(changes).ToArray());
 
                 string ev;
-                foreach (string expected in new[] { "groups", "users", "kickout 维护" })
+                foreach (string expected in new[] { "groups", "users", "kickout 维护", "members", "changes" })
                 {
                     Assert.True(events.TryTake(out ev, 5000));
                     Assert.Equal(expected, ev);
                 }
                 Assert.Equal(2, chat.GroupList[11].type);
                 Assert.Equal("张三", chat.MemberList[8].name);
+                Assert.Equal(pushThread, ackThread);   //应答和推送一样在接收线程上处理，不在另一线程同时改动成员表
                 chat.ConnectClose();
             }
         }
