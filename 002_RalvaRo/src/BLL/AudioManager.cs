@@ -552,6 +552,8 @@ namespace RalvaRo.BLL
 
         private void waveIn_RecordingStopped(object sender, StoppedEventArgs e)
         {
+            // A stopped capture device is not started again: StartRecord opens a new one.
+            ((WaveIn)sender).Dispose();
         }
 
 
