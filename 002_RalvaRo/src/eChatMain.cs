@@ -281,6 +281,8 @@ namespace RalvaRo
 
         //保存MD5加密获取的密码，用于 重新连接登录时免输入密码。
         private string _myMd5Password = "";
+        //已登录时再次登录：先登出，登出的应答不关闭本对象
+        private bool _reLogin = false;
 
 
         /// <summary>
@@ -305,6 +307,7 @@ namespace RalvaRo
             {
                 if (this.MyUser.uid > 0)
                 {
+                    _reLogin = true;
                     this.LoginOut();
                 }
                 return clientAcObj.Login(userName.Trim(), md5Password);
@@ -1443,8 +1446,10 @@ namespace RalvaRo
                 #region 移除
                 foreach (uint item in m.rm_members)
                 {
-
-                    GroupMemberList[gid].Remove(item);
+                    if (GroupMemberList.ContainsKey(gid))
+                    {
+                        GroupMemberList[gid].Remove(item);
+                    }
 
                     //构造json
                     JavaScriptObject jObj1 = new JavaScriptObject();
@@ -1615,7 +1620,8 @@ namespace RalvaRo
             {
                 OnLoginOut(this, args);
             }
-            Dispose();
+            if (_reLogin) _reLogin = false;
+            else Dispose();
         }
         /// <summary>
         /// 处理获取组织机构返回的信息
@@ -1725,7 +1731,7 @@ namespace RalvaRo
         internal void QueryMembersDo(byte[] parserBuf)
         {
             delegateReturn md = new delegateReturn(ReturnGroupMembers);
-            md.BeginInvoke(parserBuf, null, null);
+            md.Invoke(parserBuf);
         }
         private delegate void delegateReturn(byte[] parserBuf);
         private void ReturnGroupMembers(byte[] parserBuf)

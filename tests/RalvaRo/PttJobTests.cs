@@ -48,6 +48,12 @@ namespace Tests.RalvaRo
             Assert.Equal(1u, chat.MyUser.uid);
             Assert.Equal(10u, chat.MyConf.default_group);
             Assert.Equal("1.0.0.0", chat.GetVersion());
+
+            Thread.Sleep(1100);
+            Assert.True(chat.Login("ddy", "ddy123"));   //again while logged in: logs out first, and stays connected
+            Assert.Equal(Constants.E_SUCCESS, f.Next<ResultEventArgs>("OnLoginOut").result);
+            Assert.Equal(Constants.E_SUCCESS, f.Next<LoginEventArgs>("OnLogin").result);
+            Assert.True(chat.isConnected);
         }
 
         [Fact]
@@ -152,9 +158,13 @@ namespace Tests.RalvaRo
             string clip = chat.GetLastRecord(10).Split('"').SkipWhile(x => x != "f").ElementAt(2);
             byte[] b = global::RalvaRo.BLL.SqliteHelp.ReadFile(ref clip)[0];
             int n = 0;
-            for (int p = 0; p < b.Length; p += 4 + BitConverter.ToInt32(b, p)) n++;
+            List<short> pcm = new List<short>();
+            for (int p = 0; p < b.Length; p += 4 + BitConverter.ToInt32(b, p), n++)
+                for (int q = p + 4; q < p + 4 + BitConverter.ToInt32(b, p); q += 2) pcm.Add(BitConverter.ToInt16(b, q));
             Assert.Equal(n, f.Alice.Heard());
             Assert.NotEqual(0, n);
+            //the clip is what the microphone gave (the stand-in's sawtooth 1..1000), with no gap
+            Assert.Equal(0, pcm.Skip(1).Zip(pcm, (s, prev) => s == prev % 1000 + 1).Count(follows => !follows));
         }
 
         [Fact]
