@@ -291,10 +291,10 @@ namespace Melvilix.weldeTo.DyPlayControl
                     bytSend[2] = 0x01;  
                     break;  
                 case "btnApertureS":  
-                    bytSend[2] = 0x02;  
+                    bytSend[2] = 0x04;  //光圈关小
                     break;  
                 case "btnApertureB":  
-                    bytSend[2] = 0x04;  
+                    bytSend[2] = 0x02;  //光圈开大
                     break;  
                 case "btnZoomS":  
                     bytSend[3] = 0x40;  

@@ -193,11 +193,15 @@ namespace Tests.DyPlay
                 Ui.Control<RadioButton>(f, "rdo1").Checked = true;
                 Ui.Call(f, "btnPTZ_MouseDown", Ui.Control<Button>(f, "btnUp"), down);
                 Ui.Call(f, "btnPTZ_MouseUp", Ui.Control<Button>(f, "btnUp"), down);
+                Ui.Call(f, "btnPTZ_MouseDown", Ui.Control<Button>(f, "btnApertureS"), down);
+                Ui.Call(f, "btnPTZ_MouseDown", Ui.Control<Button>(f, "btnApertureB"), down);
                 foreach (string b in new[] { "btnPresetSave_Click", "btnPresetCall_Click", "btnCruiseStart_Click", "btnCruiseStop_Click", "btnScanningStart_Click" })
                     Ui.Call(f, b, null, EventArgs.Empty);
             });
-            Ui.WaitFor(() => Ui.ServerLog.Count(l => l.StartsWith("PTZ channel 1")) == 7, "seven PTZ commands");
+            Ui.WaitFor(() => Ui.ServerLog.Count(l => l.StartsWith("PTZ channel 1")) == 9, "nine PTZ commands");
             Assert.Contains("PTZ channel 1: 00 08 00 01", Ui.ServerLog);
+            // 光圈小: iris close (0x04), 光圈大: iris open (0x02)
+            Assert.Equal(new[] { "PTZ channel 1: 04 00 00 00", "PTZ channel 1: 02 00 00 00" }, Ui.ServerLog.Where(l => l.StartsWith("PTZ channel 1: 0") && !l.StartsWith("PTZ channel 1: 00")));
             Assert.Contains("PTZ channel 1: 00 07 00 63", Ui.ServerLog);
             Assert.DoesNotContain(Ui.ServerLog, l => l.Contains("checksum error"));
             Ui.Run(() => f.Close());
