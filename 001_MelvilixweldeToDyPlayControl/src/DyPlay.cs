@@ -1370,7 +1370,14 @@ namespace Melvilix.weldeTo.DyPlayControl
                 var pictureZJZ = new Dictionary<int, byte[]>();
                 pictureZJZ.Add(i2jzCurrentPackageIndex, bytImage2jz);
                 PictureList.Remove(strTime);
-                PictureList.Add(strTime, pictureZJZ);
+                if (i2jzTotalPackageIndex == 1)
+                {
+                    bytarray = bytImage2jz;//只有一包: 即是整张图片
+                }
+                else
+                {
+                    PictureList.Add(strTime, pictureZJZ);
+                }
             }
             else
             {

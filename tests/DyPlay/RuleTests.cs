@@ -39,11 +39,12 @@ namespace Tests.DyPlay
             Assert.Equal(new byte[] { 1, 2, 3, 4, 5, 6 }, picture(PicturePacket(3, 2, c)));
             Assert.Empty(cache);
 
-            // 第0包总是重新开始: 之前未完成的丢掉; 只有一包的图片不会交出
+            // 第0包总是重新开始: 之前未完成的丢掉; 只有一包的图片一到即交出
             picture(PicturePacket(2, 0, a));
             picture(PicturePacket(2, 0, b));
             Assert.Equal(new byte[] { 4, 5, 6 }, picture(PicturePacket(2, 1, c)));
-            Assert.Null(picture(PicturePacket(1, 0, a)));
+            Assert.Equal(a, picture(PicturePacket(1, 0, a)));
+            Assert.Empty(cache);
         }
 
         [Fact]
