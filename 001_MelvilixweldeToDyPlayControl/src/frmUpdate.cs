@@ -432,7 +432,7 @@ namespace Melvilix.weldeTo.DyPlayControl
             ///发送数据大小
             byte[] bytDataLength = BitConverter.GetBytes(iLeng);
             ///生成一个数组
-            byte[] bytMsg = new byte[bytByteLength.Length + bytPack.Length + bytTimes.Length + bytDataLength.Length + iLeng];
+            byte[] bytMsg = new byte[9 + iLeng];
             // The header is 9 bytes: 3 bytes of file length, then 2 each of packet count, packet
             // index and data length. Each field keeps only the low bytes of BitConverter's
             // host-order (little-endian on Windows) output, so the length tops out at 16,777,215

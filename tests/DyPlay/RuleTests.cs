@@ -99,12 +99,15 @@ namespace Tests.DyPlay
                     Ui.Control<TextBox>(f, "txtFilePath").Text = path;
                     Ui.Call(f, "btnStart_Click", null, EventArgs.Empty);
                     Ui.Call(f, "UpdateSend", (object)2);
+                    Ui.Call(f, "Updata", (object)null);
                     f.Dispose();
                 });
                 byte[] big = BitConverter.GetBytes(length).Reverse().ToArray();
                 Assert.Equal(big.Concat(new[] { ByteBase.CheckXor(file, length), (byte)0x01 }), Payload(sent[0]));
                 // 每包之后一帧 254; 长度为 440 整倍数时末包为空
-                Assert.Equal(new[] { 145, 254, 145, 254, 145, 254 }, sent.Skip(1).Select(x => (int)x[2]));
+                Assert.Equal(new[] { 145, 254, 145, 254, 145, 254, 144 }, sent.Skip(1).Select(x => (int)x[2]));
+                // Updata 的第一包 (144): 9 字节头 (长度 3, 包数 2, 包号 2, 数据长 2, 低字节在前) 加数据, 后面不多一个字节
+                Assert.Equal(new byte[] { (byte)length, (byte)(length >> 8), 0, 3, 0, 0, 0, 184, 1 }.Concat(file.Take(440)), Payload(sent.Last()));
                 byte[][] packets = sent.Where(x => x[2] == 145).Select(Payload).ToArray();
                 Assert.Equal(new[] { 440, 440, length - 880 }, packets.Select(p => p.Length));
                 Assert.Equal(file, packets.SelectMany(p => p));
