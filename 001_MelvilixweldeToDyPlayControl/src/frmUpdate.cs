@@ -152,6 +152,13 @@ namespace Melvilix.weldeTo.DyPlayControl
             }
             catch
             {
+                // 文件不存在、被占用或无权读取: 告知并让用户可以重选
+                MessageBox.Show("无法读取升级文件");
+                btnStart.Enabled = true;
+                rdoCJ.Enabled = true;
+                rdoPM.Enabled = true;
+                btnBrowse.Enabled = true;
+                txtFilePath.ReadOnly = false;
             }
         }
         /// <summary>

@@ -147,6 +147,10 @@ namespace Tests.DyPlay
             Form update = Ui.Dialog("frmUpdate");
             Ui.Click(update, "btnStart_Click");
             Ui.Said("请选择升级文件");
+            Ui.Run(() => Ui.Control<TextBox>(update, "txtFilePath").Text = System.IO.Path.Combine(Ui.Root, "missing.bin"));
+            Ui.Click(update, "btnStart_Click");
+            Ui.Said("无法读取升级文件");
+            Ui.WaitFor(() => Ui.Control<Button>(update, "btnStart").Enabled, "start enabled again");
             Ui.Run(() => update.Close());
 
             // 显示出来的云台窗口里第一个通道得到焦点即被选中, 所以用未显示的窗口
