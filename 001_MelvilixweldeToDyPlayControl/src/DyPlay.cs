@@ -723,7 +723,10 @@ namespace Melvilix.weldeTo.DyPlayControl
 		        case 0x56:
 			        if (strImeiTemp == _strSim && tsbSound.Checked)
 			        {
-				        revSoundQueue.Enqueue(bytData);
+				        lock (revSoundQueue)
+				        {
+				            revSoundQueue.Enqueue(bytData);
+				        }
 			        }
 			        break;
 		        case 0x12:
@@ -1268,7 +1271,11 @@ namespace Melvilix.weldeTo.DyPlayControl
 
                     while (revSoundQueue.Count > 0)
                     {
-                        byte[] bytGPS = revSoundQueue.Dequeue();
+                        byte[] bytGPS;
+                        lock (revSoundQueue)
+                        {
+                            bytGPS = revSoundQueue.Dequeue();
+                        }
 
                         if (bytGPS != null)
                         {
