@@ -125,8 +125,11 @@ namespace Melvilix.weldeTo.DyPlayControl
                 if (_strSim == strSim)
                 {
                     using (System.IO.MemoryStream ms = new MemoryStream(bytData))
+                    using (System.Drawing.Image imgStream = System.Drawing.Image.FromStream(ms))
                     {
-                        System.Drawing.Image imgPicture = System.Drawing.Image.FromStream(ms);
+                        // GDI+ may read an image's stream as long as the image lives, so the panes
+                        // show a copy that needs no stream.
+                        System.Drawing.Image imgPicture = new System.Drawing.Bitmap(imgStream);
                         this.Invoke(new EventHandler(delegate
                         {
                             switch (strNo)
