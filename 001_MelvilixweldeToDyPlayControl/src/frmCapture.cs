@@ -132,21 +132,28 @@ namespace Melvilix.weldeTo.DyPlayControl
                         System.Drawing.Image imgPicture = new System.Drawing.Bitmap(imgStream);
                         this.Invoke(new EventHandler(delegate
                         {
+                            System.Drawing.Image imgOld = imgPicture;//换下的图片 (或没有窗格可放的新图片) 释放
                             switch (strNo)
                             {
                                 case "00":
+                                    imgOld = pic1.Image;
                                     pic1.Image = imgPicture;
                                     break;
                                 case "01":
+                                    imgOld = pic2.Image;
                                     pic2.Image = imgPicture;
                                     break;
                                 case "02":
+                                    imgOld = pic3.Image;
                                     pic3.Image = imgPicture;
                                     break;
                                 case "03":
+                                    imgOld = pic4.Image;
                                     pic4.Image = imgPicture;
                                     break;
                             }
+                            if (imgOld != null)
+                                imgOld.Dispose();
                         }));
                     }
                 }
