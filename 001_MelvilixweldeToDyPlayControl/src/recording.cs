@@ -168,8 +168,8 @@ namespace Melvilix.weldeTo.DyPlayControl
                     // 声明一个应该现有的临时变量保存现有声音的所有数据
                     byte[] bTemp = new byte[destinationIndex + CaptureData.Length];
                     // 复制源数组中一系列字节从指定的第一个源索引内容到目标数组目标索引
-                    Buffer.BlockCopy(_bytBuffer, 0, bTemp, 0, destinationIndex);
-                    Buffer.BlockCopy(CaptureData, 0, bTemp, destinationIndex, CaptureData.Length);
+                    System.Buffer.BlockCopy(_bytBuffer, 0, bTemp, 0, destinationIndex);
+                    System.Buffer.BlockCopy(CaptureData, 0, bTemp, destinationIndex, CaptureData.Length);
                     _bytBuffer = null;
                     _bytBuffer = bTemp;
                 }
