@@ -259,7 +259,6 @@ namespace Melvilix.weldeTo.DyPlayControl
             bClose = false;
             capturebuffer.Stop();                 //终止缓冲区的采集
 
-            capturebuffer.Dispose();
             if (notifyevent != null)              //判断是否有对象
             {
                 notifyevent.Set();                //通知
@@ -269,6 +268,7 @@ namespace Melvilix.weldeTo.DyPlayControl
             notifythread = null;
 
             RecordCapturedData();         //获取录制的数据信息
+            capturebuffer.Dispose();      //读完最后的数据再释放
 
         }
         #endregion
