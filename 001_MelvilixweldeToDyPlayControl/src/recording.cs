@@ -264,7 +264,7 @@ namespace Melvilix.weldeTo.DyPlayControl
                 notifyevent.Set();                //通知
                 notifyevent.Close();              //关闭
             }
-            notifythread.Abort();
+            notifythread.Join();                  //等线程读完并退出循环 (bClose 已清, 事件已通知)
             notifythread = null;
 
             RecordCapturedData();         //获取录制的数据信息
