@@ -267,7 +267,7 @@ namespace Melvilix.weldeTo.DyPlayControl
                         }
                     }
                 }
-                else
+                else if (strDirectory != "")
                 {
                     TreeNode tnDir = FindNode(tnSD.Nodes, strDirectory);
                     if (tnDir == null)
