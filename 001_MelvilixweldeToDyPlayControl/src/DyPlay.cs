@@ -723,7 +723,10 @@ namespace Melvilix.weldeTo.DyPlayControl
 		        case 0x56:
 			        if (strImeiTemp == _strSim && tsbSound.Checked)
 			        {
-				        revSoundQueue.Enqueue(bytData);
+				        lock (revSoundQueue)
+				        {
+				            revSoundQueue.Enqueue(bytData);
+				        }
 			        }
 			        break;
 		        case 0x12:
@@ -1268,7 +1271,11 @@ namespace Melvilix.weldeTo.DyPlayControl
 
                     while (revSoundQueue.Count > 0)
                     {
-                        byte[] bytGPS = revSoundQueue.Dequeue();
+                        byte[] bytGPS;
+                        lock (revSoundQueue)
+                        {
+                            bytGPS = revSoundQueue.Dequeue();
+                        }
 
                         if (bytGPS != null)
                         {
@@ -1370,7 +1377,14 @@ namespace Melvilix.weldeTo.DyPlayControl
                 var pictureZJZ = new Dictionary<int, byte[]>();
                 pictureZJZ.Add(i2jzCurrentPackageIndex, bytImage2jz);
                 PictureList.Remove(strTime);
-                PictureList.Add(strTime, pictureZJZ);
+                if (i2jzTotalPackageIndex == 1)
+                {
+                    bytarray = bytImage2jz;//只有一包: 即是整张图片
+                }
+                else
+                {
+                    PictureList.Add(strTime, pictureZJZ);
+                }
             }
             else
             {

@@ -125,25 +125,35 @@ namespace Melvilix.weldeTo.DyPlayControl
                 if (_strSim == strSim)
                 {
                     using (System.IO.MemoryStream ms = new MemoryStream(bytData))
+                    using (System.Drawing.Image imgStream = System.Drawing.Image.FromStream(ms))
                     {
-                        System.Drawing.Image imgPicture = System.Drawing.Image.FromStream(ms);
+                        // GDI+ may read an image's stream as long as the image lives, so the panes
+                        // show a copy that needs no stream.
+                        System.Drawing.Image imgPicture = new System.Drawing.Bitmap(imgStream);
                         this.Invoke(new EventHandler(delegate
                         {
+                            System.Drawing.Image imgOld = imgPicture;//换下的图片 (或没有窗格可放的新图片) 释放
                             switch (strNo)
                             {
                                 case "00":
+                                    imgOld = pic1.Image;
                                     pic1.Image = imgPicture;
                                     break;
                                 case "01":
+                                    imgOld = pic2.Image;
                                     pic2.Image = imgPicture;
                                     break;
                                 case "02":
+                                    imgOld = pic3.Image;
                                     pic3.Image = imgPicture;
                                     break;
                                 case "03":
+                                    imgOld = pic4.Image;
                                     pic4.Image = imgPicture;
                                     break;
                             }
+                            if (imgOld != null)
+                                imgOld.Dispose();
                         }));
                     }
                 }

@@ -152,6 +152,13 @@ namespace Melvilix.weldeTo.DyPlayControl
             }
             catch
             {
+                // 文件不存在、被占用或无权读取: 告知并让用户可以重选
+                MessageBox.Show("无法读取升级文件");
+                btnStart.Enabled = true;
+                rdoCJ.Enabled = true;
+                rdoPM.Enabled = true;
+                btnBrowse.Enabled = true;
+                txtFilePath.ReadOnly = false;
             }
         }
         /// <summary>
@@ -432,7 +439,7 @@ namespace Melvilix.weldeTo.DyPlayControl
             ///发送数据大小
             byte[] bytDataLength = BitConverter.GetBytes(iLeng);
             ///生成一个数组
-            byte[] bytMsg = new byte[bytByteLength.Length + bytPack.Length + bytTimes.Length + bytDataLength.Length + iLeng];
+            byte[] bytMsg = new byte[9 + iLeng];
             // The header is 9 bytes: 3 bytes of file length, then 2 each of packet count, packet
             // index and data length. Each field keeps only the low bytes of BitConverter's
             // host-order (little-endian on Windows) output, so the length tops out at 16,777,215

@@ -168,8 +168,8 @@ namespace Melvilix.weldeTo.DyPlayControl
                     // 声明一个应该现有的临时变量保存现有声音的所有数据
                     byte[] bTemp = new byte[destinationIndex + CaptureData.Length];
                     // 复制源数组中一系列字节从指定的第一个源索引内容到目标数组目标索引
-                    Buffer.BlockCopy(_bytBuffer, 0, bTemp, 0, destinationIndex);
-                    Buffer.BlockCopy(CaptureData, 0, bTemp, destinationIndex, CaptureData.Length);
+                    System.Buffer.BlockCopy(_bytBuffer, 0, bTemp, 0, destinationIndex);
+                    System.Buffer.BlockCopy(CaptureData, 0, bTemp, destinationIndex, CaptureData.Length);
                     _bytBuffer = null;
                     _bytBuffer = bTemp;
                 }
@@ -259,16 +259,16 @@ namespace Melvilix.weldeTo.DyPlayControl
             bClose = false;
             capturebuffer.Stop();                 //终止缓冲区的采集
 
-            capturebuffer.Dispose();
             if (notifyevent != null)              //判断是否有对象
             {
                 notifyevent.Set();                //通知
                 notifyevent.Close();              //关闭
             }
-            notifythread.Abort();
+            notifythread.Join();                  //等线程读完并退出循环 (bClose 已清, 事件已通知)
             notifythread = null;
 
             RecordCapturedData();         //获取录制的数据信息
+            capturebuffer.Dispose();      //读完最后的数据再释放
 
         }
         #endregion

@@ -39,11 +39,12 @@ namespace Tests.DyPlay
             Assert.Equal(new byte[] { 1, 2, 3, 4, 5, 6 }, picture(PicturePacket(3, 2, c)));
             Assert.Empty(cache);
 
-            // 第0包总是重新开始: 之前未完成的丢掉; 只有一包的图片不会交出
+            // 第0包总是重新开始: 之前未完成的丢掉; 只有一包的图片一到即交出
             picture(PicturePacket(2, 0, a));
             picture(PicturePacket(2, 0, b));
             Assert.Equal(new byte[] { 4, 5, 6 }, picture(PicturePacket(2, 1, c)));
-            Assert.Null(picture(PicturePacket(1, 0, a)));
+            Assert.Equal(a, picture(PicturePacket(1, 0, a)));
+            Assert.Empty(cache);
         }
 
         [Fact]
@@ -98,12 +99,15 @@ namespace Tests.DyPlay
                     Ui.Control<TextBox>(f, "txtFilePath").Text = path;
                     Ui.Call(f, "btnStart_Click", null, EventArgs.Empty);
                     Ui.Call(f, "UpdateSend", (object)2);
+                    Ui.Call(f, "Updata", (object)null);
                     f.Dispose();
                 });
                 byte[] big = BitConverter.GetBytes(length).Reverse().ToArray();
                 Assert.Equal(big.Concat(new[] { ByteBase.CheckXor(file, length), (byte)0x01 }), Payload(sent[0]));
                 // 每包之后一帧 254; 长度为 440 整倍数时末包为空
-                Assert.Equal(new[] { 145, 254, 145, 254, 145, 254 }, sent.Skip(1).Select(x => (int)x[2]));
+                Assert.Equal(new[] { 145, 254, 145, 254, 145, 254, 144 }, sent.Skip(1).Select(x => (int)x[2]));
+                // Updata 的第一包 (144): 9 字节头 (长度 3, 包数 2, 包号 2, 数据长 2, 低字节在前) 加数据, 后面不多一个字节
+                Assert.Equal(new byte[] { (byte)length, (byte)(length >> 8), 0, 3, 0, 0, 0, 184, 1 }.Concat(file.Take(440)), Payload(sent.Last()));
                 byte[][] packets = sent.Where(x => x[2] == 145).Select(Payload).ToArray();
                 Assert.Equal(new[] { 440, 440, length - 880 }, packets.Select(p => p.Length));
                 Assert.Equal(file, packets.SelectMany(p => p));
@@ -143,6 +147,10 @@ namespace Tests.DyPlay
             Form update = Ui.Dialog("frmUpdate");
             Ui.Click(update, "btnStart_Click");
             Ui.Said("请选择升级文件");
+            Ui.Run(() => Ui.Control<TextBox>(update, "txtFilePath").Text = System.IO.Path.Combine(Ui.Root, "missing.bin"));
+            Ui.Click(update, "btnStart_Click");
+            Ui.Said("无法读取升级文件");
+            Ui.WaitFor(() => Ui.Control<Button>(update, "btnStart").Enabled, "start enabled again");
             Ui.Run(() => update.Close());
 
             // 显示出来的云台窗口里第一个通道得到焦点即被选中, 所以用未显示的窗口
