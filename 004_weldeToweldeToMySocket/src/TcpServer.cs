@@ -538,9 +538,7 @@ namespace weldeTo.weldeTo.MySocket
             {
                 // Only sockets still in the connection list are sent to; a null or already removed
                 // socket is silently ignored.
-                bool bConn;
-                lock (objLock) { bConn = _SocketList.Contains(tcpSocket); }
-                if (tcpSocket != null && bConn)
+                if (tcpSocket != null && InList(tcpSocket))
                 {
                     // Synchronous send that blocks the caller until the data is handed to the
                     // stack.
@@ -564,9 +562,7 @@ namespace weldeTo.weldeTo.MySocket
         {
             try
             {
-                bool bConn;
-                lock (objLock) { bConn = _SocketList.Contains(tcpSocket); }
-                if (tcpSocket != null && bConn)
+                if (tcpSocket != null && InList(tcpSocket))
                 {
                     // Fire-and-forget send; a failure is only swallowed or logged in SendCallback
                     // and never reaches the caller.
@@ -602,12 +598,20 @@ namespace weldeTo.weldeTo.MySocket
                 Logger.Trace(err);
             }
         }
+        /// <summary>
+        /// 连接是否仍在列表中 (在列表锁内读, 接受和断开回调会同时改列表)
+        /// </summary>
+        private bool InList(Socket sock)
+        {
+            lock (objLock)
+            {
+                return _SocketList.Contains(sock);
+            }
+        }
         //关闭单个连接
         public void TcpC(Socket TempSocket)
         {
-            bool bConn = false;
-            if (_SocketList != null) lock (objLock) { bConn = _SocketList.Contains(TempSocket); }
-            if (bConn)
+            if (_SocketList != null && InList(TempSocket))
             {
                 try
                 {
