@@ -34,7 +34,7 @@ namespace weldeTo.weldeTo.MySocket
         private int iLanguageType;//语言
         //管理TCP连接的连接队列
         private List<Socket> _SocketList;
-        private bool bClose = true;           //是否关闭监听和Send线程
+        private bool bListen = true;          //监听和数据处理线程是否继续, TcpDispose 清除
         private object objLock = new object();                   //保护通讯用SOCE连接列表
         private object QueueLock = new object();                 //保护DATA队列
         GroupPackage groupPackage;//解析数据包
@@ -246,7 +246,7 @@ namespace weldeTo.weldeTo.MySocket
             }
             catch (Exception err)
             {
-                if (bClose) AcceptStar(_sockTcp);
+                if (bListen) AcceptStar(_sockTcp);
                 Logger.Trace(err);
             }
         }
@@ -471,9 +471,9 @@ namespace weldeTo.weldeTo.MySocket
         /// <param name="sender"></param>
         private void CheckDataQueue(object sender)
         {
-            // Runs on a pool thread until TcpDispose clears bClose; the 10 ms sleep bounds both
+            // Runs on a pool thread until TcpDispose clears bListen; the 10 ms sleep bounds both
             // latency and idle CPU use.
-            while (bClose)
+            while (bListen)
             {
                 Thread.Sleep(10);
                 try
@@ -646,7 +646,7 @@ namespace weldeTo.weldeTo.MySocket
         /// </summary>
         public void TcpDispose()
         {
-            bClose = false;
+            bListen = false;
             if (sockTcp != null) sockTcp.Close();
             if (_SocketList != null)
             {
