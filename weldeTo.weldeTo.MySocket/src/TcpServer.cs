@@ -609,7 +609,7 @@ namespace weldeTo.weldeTo.MySocket
             }
         }
         //关闭单个连接
-        public void TcpC(Socket TempSocket)
+        public void TcpCloseClient(Socket TempSocket)
         {
             if (_SocketList != null && InList(TempSocket))
             {
