@@ -531,8 +531,8 @@ namespace weldeTo.weldeTo.MySocket
         /// 针对TCP连接模式的信息发送方法
         /// </summary>
         /// <param name="tcpSocket"></param>
-        /// <param name="ReceiveData"></param>
-        public void TcpSendTo(Socket tcpSocket,Byte[] ReceiveData)
+        /// <param name="SendData"></param>
+        public void TcpSendTo(Socket tcpSocket,Byte[] SendData)
         {
             try
             {
@@ -542,7 +542,7 @@ namespace weldeTo.weldeTo.MySocket
                 {
                     // Synchronous send that blocks the caller until the data is handed to the
                     // stack.
-                    tcpSocket.Send(ReceiveData);
+                    tcpSocket.Send(SendData);
                 }
             }
             catch (SocketException se)
@@ -558,7 +558,7 @@ namespace weldeTo.weldeTo.MySocket
                 Logger.Trace(err);
             }
         }
-        public void TcpSend(Socket tcpSocket, Byte[] ReceiveData)
+        public void TcpSend(Socket tcpSocket, Byte[] SendData)
         {
             try
             {
@@ -566,7 +566,7 @@ namespace weldeTo.weldeTo.MySocket
                 {
                     // Fire-and-forget send; a failure is only swallowed or logged in SendCallback
                     // and never reaches the caller.
-                    tcpSocket.BeginSend(ReceiveData, 0, ReceiveData.Length, SocketFlags.None, new AsyncCallback(SendCallback), tcpSocket);
+                    tcpSocket.BeginSend(SendData, 0, SendData.Length, SocketFlags.None, new AsyncCallback(SendCallback), tcpSocket);
                    
                 }
             }

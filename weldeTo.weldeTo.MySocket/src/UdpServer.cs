@@ -215,16 +215,16 @@ namespace weldeTo.weldeTo.MySocket
         /// <summary>
         /// 发送数据数据
         /// </summary>
-        /// <param name="ReceiveData">发送数据报</param>
+        /// <param name="SendData">发送数据报</param>
         /// <param name="endPoint">发往的目标地址和端口</param>
-        public void UdpSend(byte[] ReceiveData, EndPoint endPoint)
+        public void UdpSend(byte[] SendData, EndPoint endPoint)
         {
             try
             {
-                if (ReceiveData != null)
+                if (SendData != null)
                 {
                     // Requires UdpListen to have created the socket. A null array is ignored.
-                    _sockUdp.SendTo(ReceiveData, ReceiveData.Length, SocketFlags.None, endPoint);
+                    _sockUdp.SendTo(SendData, SendData.Length, SocketFlags.None, endPoint);
                 }
             }
             catch (Exception ex)

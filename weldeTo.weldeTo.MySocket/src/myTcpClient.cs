@@ -388,8 +388,8 @@ namespace weldeTo.weldeTo.MySocket
         /// <summary>
         /// 同步发送数据
         /// </summary>
-        /// <param name="ReceiveData">传入的数据</param>
-        public void TcpSendTo(byte[] ReceiveData)
+        /// <param name="SendData">传入的数据</param>
+        public void TcpSendTo(byte[] SendData)
         {
             try
             {
@@ -397,7 +397,7 @@ namespace weldeTo.weldeTo.MySocket
                 if (_sockTcp != null && _TcpConYN)
                 {
                     // Blocks the calling thread until the data is handed to the socket.
-                    _sockTcp.Send(ReceiveData);
+                    _sockTcp.Send(SendData);
                 }
             }
             catch (SocketException ex)
@@ -413,8 +413,8 @@ namespace weldeTo.weldeTo.MySocket
         /// <summary>
         /// 发送数据
         /// </summary>
-        /// <param name="ReceiveData">传入的数据,任意的字符集编码</param>
-        public void TcpSend(byte[] ReceiveData)
+        /// <param name="SendData">传入的数据,任意的字符集编码</param>
+        public void TcpSend(byte[] SendData)
         {
             try
             {
@@ -422,7 +422,7 @@ namespace weldeTo.weldeTo.MySocket
                 {
                     // Errors that surface at EndSend are caught in SendCallback and never reach
                     // the caller.
-                    _sockTcp.BeginSend(ReceiveData, 0, ReceiveData.Length, SocketFlags.None, new AsyncCallback(SendCallback), _sockTcp);
+                    _sockTcp.BeginSend(SendData, 0, SendData.Length, SocketFlags.None, new AsyncCallback(SendCallback), _sockTcp);
                 }
             }
             catch (SocketException ex)
