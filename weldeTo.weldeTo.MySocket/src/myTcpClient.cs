@@ -184,10 +184,10 @@ namespace weldeTo.weldeTo.MySocket
         {
             try
             {
-                Socket ListenSocket = (Socket)ar.AsyncState;
+                Socket socket = (Socket)ar.AsyncState;
                 // A failed connect is rethrown here and handled below by closing the socket and
                 // raising TcpExMsg.
-                ListenSocket.EndConnect(ar);//连接失败时抛出异常
+                socket.EndConnect(ar);//连接失败时抛出异常
 
                 _TcpConYN = true;
                 // The worker loops while _TcpConYN is true, so it must start after the flag is
@@ -206,7 +206,7 @@ namespace weldeTo.weldeTo.MySocket
                 }
                 // The first receive is posted only after the connect succeeds.
                 revData = new byte[bufferSize];
-                ListenSocket.BeginReceive(revData, 0, bufferSize, SocketFlags.None, new AsyncCallback(ReceiveCallback), ListenSocket);//申请数据
+                socket.BeginReceive(revData, 0, bufferSize, SocketFlags.None, new AsyncCallback(ReceiveCallback), socket);//申请数据
             }
             catch (SocketException ex)
             {
@@ -254,9 +254,9 @@ namespace weldeTo.weldeTo.MySocket
         {
             try
             {
-                Socket ListenSocket = (Socket)ar.AsyncState;
+                Socket socket = (Socket)ar.AsyncState;
                 // A zero-byte read means the server closed the connection.
-                int i = ListenSocket.EndReceive(ar);
+                int i = socket.EndReceive(ar);
                 if (i > 0)
                 {
                     RevMsg revMsg = new RevMsg();
@@ -264,7 +264,7 @@ namespace weldeTo.weldeTo.MySocket
                     // example, a 300-byte read leaves bytes 300 to 2047 unused.
                     revMsg.RevByte = revData;
                     revMsg.iRev = i;
-                    revMsg.socket = ListenSocket;
+                    revMsg.socket = socket;
 
                     // The lock matters because the worker thread dequeues concurrently.
                     lock (QueueLock)
@@ -275,7 +275,7 @@ namespace weldeTo.weldeTo.MySocket
                     // references the old array. Reusing it would let the next read overwrite bytes
                     // not yet processed.
                     revData = new byte[bufferSize];
-                    ListenSocket.BeginReceive(revData, 0, bufferSize, SocketFlags.None, new AsyncCallback(ReceiveCallback), ListenSocket);
+                    socket.BeginReceive(revData, 0, bufferSize, SocketFlags.None, new AsyncCallback(ReceiveCallback), socket);
                 }
                 else
                 {
@@ -443,8 +443,8 @@ namespace weldeTo.weldeTo.MySocket
         {
             try
             {
-                Socket ListenSocket = (Socket)ar.AsyncState;
-                ListenSocket.EndSend(ar);
+                Socket socket = (Socket)ar.AsyncState;
+                socket.EndSend(ar);
             }
             catch (SocketException)
             {
