@@ -504,12 +504,12 @@ namespace weldeTo.weldeTo.MySocket
         /// Keyed by command byte, then by the SIM-plus-IP string, then by the list of sockets
         /// waiting for that reply.
         /// </summary>
-        Dictionary<byte, Dictionary<string, List<Socket>>> SendCmd;
+        Dictionary<byte, Dictionary<string, List<Socket>>> SendCmdList;
         private object objLock = new object();
 
         public UserSendCmd()
         {
-            this.SendCmd = new Dictionary<byte, Dictionary<string, List<Socket>>>();
+            this.SendCmdList = new Dictionary<byte, Dictionary<string, List<Socket>>>();
         }
 
         /// <summary>
@@ -521,18 +521,18 @@ namespace weldeTo.weldeTo.MySocket
         {
             lock (objLock)
             {
-                Dictionary<string, List<Socket>> temp_1;
-                List<Socket> sock_User, sock_all;
+                Dictionary<string, List<Socket>> simSockList;
+                List<Socket> listSocket;
 
-                if (this.SendCmd.TryGetValue(bytCmd, out temp_1))
+                if (this.SendCmdList.TryGetValue(bytCmd, out simSockList))
                 {
-                    if (temp_1.TryGetValue(strSim, out sock_User))
+                    if (simSockList.TryGetValue(strSim, out listSocket))
                     {
-                        if (!sock_User.Contains(sock))
+                        if (!listSocket.Contains(sock))
                         {
-                            sock_User.Add(sock);
-                            temp_1[strSim] = sock_User;
-                            this.SendCmd[bytCmd] = temp_1;
+                            listSocket.Add(sock);
+                            simSockList[strSim] = listSocket;
+                            this.SendCmdList[bytCmd] = simSockList;
                             return false;
                         }
                         else
@@ -542,20 +542,20 @@ namespace weldeTo.weldeTo.MySocket
                     }
                     else
                     {
-                        sock_User = new List<Socket>();
-                        sock_User.Add(sock);
-                        temp_1.Add(strSim, sock_User);
-                        this.SendCmd[bytCmd] = temp_1;
+                        listSocket = new List<Socket>();
+                        listSocket.Add(sock);
+                        simSockList.Add(strSim, listSocket);
+                        this.SendCmdList[bytCmd] = simSockList;
                         return true;
                     }
                 }
                 else
                 {
-                    sock_all = new List<Socket>();
-                    sock_all.Add(sock);
-                    temp_1 = new Dictionary<string, List<Socket>>();
-                    temp_1.Add(strSim, sock_all);
-                    this.SendCmd.Add(bytCmd, temp_1);
+                    listSocket = new List<Socket>();
+                    listSocket.Add(sock);
+                    simSockList = new Dictionary<string, List<Socket>>();
+                    simSockList.Add(strSim, listSocket);
+                    this.SendCmdList.Add(bytCmd, simSockList);
                     return true;
                 }
             }
@@ -565,21 +565,21 @@ namespace weldeTo.weldeTo.MySocket
         {
             lock (objLock)
             {
-                Dictionary<string, List<Socket>> temp_1;
-                List<Socket> sock_User;
+                Dictionary<string, List<Socket>> simSockList;
+                List<Socket> listSocket;
 
-                if (this.SendCmd.TryGetValue(bytCmd, out temp_1))
+                if (this.SendCmdList.TryGetValue(bytCmd, out simSockList))
                 {
-                    if (temp_1.TryGetValue(strSim, out sock_User))
+                    if (simSockList.TryGetValue(strSim, out listSocket))
                     {
-                        sock_User.Remove(sock);
-                        if (sock_User.Count == 0)
+                        listSocket.Remove(sock);
+                        if (listSocket.Count == 0)
                         {
-                            temp_1.Remove(strSim);
+                            simSockList.Remove(strSim);
                         }
                     }
 
-                    this.SendCmd[bytCmd] = temp_1;
+                    this.SendCmdList[bytCmd] = simSockList;
                 }
             }
         }
