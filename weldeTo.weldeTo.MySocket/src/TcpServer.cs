@@ -135,10 +135,10 @@ namespace weldeTo.weldeTo.MySocket
             catch (SocketException se)
             {
                 if (sockTcp != null) sockTcp.Close();//绑定或监听失败, 释放监听套接字
-                switch (se.ErrorCode)
+                switch (se.SocketErrorCode)
                 {
                     // WSAEADDRINUSE: another socket already holds the port.
-                    case 10048://End address already used in a piror Bind 监听端口被占用
+                    case SocketError.AddressAlreadyInUse://监听端口被占用
                         if (TcpExMsg != null)
                         {
                             RevMsg tempRevMsg = new RevMsg();
@@ -160,7 +160,7 @@ namespace weldeTo.weldeTo.MySocket
                         }
                         break;
                     // WSAEADDRNOTAVAIL: the address is not one of this machine's.
-                    case 10049://Cannot assign requested address 监听地址无效
+                    case SocketError.AddressNotAvailable://监听地址无效
                         
                         if (TcpExMsg != null)
                         {
