@@ -233,9 +233,7 @@ namespace weldeTo.weldeTo.MySocket
         {
             try
             {
-                #region TCP
                 _sockTcp.BeginAccept(new AsyncCallback(AcceptCallback), _sockTcp);
-                #endregion
             }
             catch (SocketException err)
             {
@@ -482,7 +480,7 @@ namespace weldeTo.weldeTo.MySocket
                     // itself is done under the lock.
                     while (revQueue.Count > 0)
                     {
-                        RevMsg rmTemp = new RevMsg();
+                        RevMsg rmTemp;
                         lock (QueueLock)
                         {
                             rmTemp = revQueue.Dequeue();
@@ -675,7 +673,6 @@ namespace weldeTo.weldeTo.MySocket
                     }
                 }
                 //清空列表
-                listClose.Clear(); listClose = null;
                 lock (objLock)
                 {
                     _SocketList.Clear();

@@ -195,7 +195,7 @@ namespace weldeTo.weldeTo.MySocket
                 Thread.Sleep(100);
                 while (revQueue.Count > 0)
                 {
-                    RevMsg revMsg = new RevMsg();
+                    RevMsg revMsg;
                     lock (QueueLock)
                     {
                         revMsg = revQueue.Dequeue();

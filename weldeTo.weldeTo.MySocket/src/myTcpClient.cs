@@ -340,7 +340,7 @@ namespace weldeTo.weldeTo.MySocket
                     // callback.
                     while (revQueue.Count > 0)
                     {
-                        RevMsg revMsg = new RevMsg();
+                        RevMsg revMsg;
 
                         lock (QueueLock)
                         {
