@@ -1,4 +1,4 @@
-// Stand-in for the AMR voice codec (Amrcc.amrcc), which is not served. AudioManager (002) only
+// Stand-in for the AMR voice codec (Amrcc.amrcc), which is not served. AudioManager (RalvaRo) only
 // opens an encoder with it and never encodes, so that is all it holds.
 using System;
 

@@ -1,5 +1,5 @@
 // Stand-in for the EVRC voice codec (Evrcc.evrcc), which is not served. It holds only the members
-// AudioManager (002) calls. A "packet" here is the 16-bit PCM samples themselves, little-endian,
+// AudioManager (RalvaRo) calls. A "packet" here is the 16-bit PCM samples themselves, little-endian,
 // so decoding a packet gives back exactly the samples that were encoded.
 using System;
 using System.Threading;

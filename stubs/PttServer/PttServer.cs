@@ -1,5 +1,5 @@
 // Stands for the PTT dispatch server's signalling side: one TCP connection per client, ptt
-// messages in Pttpro framing (the definitions in 002_RalvaRo/src/ptt, shared with the client).
+// messages in Pttpro framing (the definitions in RalvaRo/src/ptt, shared with the client).
 // Every answer comes from the data file and from what the clients did; nothing is canned.
 using System;
 using System.Collections.Generic;
