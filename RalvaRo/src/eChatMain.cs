@@ -1827,7 +1827,7 @@ namespace RalvaRo
                 foreach (var d in q.MembersList)
                 {
                     DepartmentMembers m = new DepartmentMembers();
-                    m = BLL.common.TurnToDeparrtmentMembers(d);
+                    m = BLL.common.TurnToDepartmentMembers(d);
                     dmlist.Add(m);
                     List<uint> ingroup = new List<uint>();
                     foreach (MsgUser item in m.MembersList)

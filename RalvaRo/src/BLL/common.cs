@@ -84,7 +84,7 @@ namespace RalvaRo.BLL
             return m;
         }
 
-        public static DepartmentMembers TurnToDeparrtmentMembers(ptt.rr.QueryDepartmentMembersAck.Types.DepartmentMembers d)
+        public static DepartmentMembers TurnToDepartmentMembers(ptt.rr.QueryDepartmentMembersAck.Types.DepartmentMembers d)
         {
             DepartmentMembers m = new DepartmentMembers();
             m.did = d.Did;
