@@ -957,21 +957,21 @@ namespace RalvaRo
 
 
 
-        private void addDateToRecvBuffer(byte[] date)
+        private void addDataToRecvBuffer(byte[] data)
         {
             lock (this)
             {
-                if (this.recvBufferWritePos + date.Length > this.maxRecvBufferSize)
+                if (this.recvBufferWritePos + data.Length > this.maxRecvBufferSize)
                 {
-                    Array.Resize(ref this.recvBuffer, this.recvBufferWritePos + date.Length);
-                    this.maxRecvBufferSize = this.recvBufferWritePos + date.Length;
+                    Array.Resize(ref this.recvBuffer, this.recvBufferWritePos + data.Length);
+                    this.maxRecvBufferSize = this.recvBufferWritePos + data.Length;
                 }
-                Array.Copy(date, 0, recvBuffer, this.recvBufferWritePos, date.Length);
-                this.recvBufferWritePos += date.Length;
+                Array.Copy(data, 0, recvBuffer, this.recvBufferWritePos, data.Length);
+                this.recvBufferWritePos += data.Length;
             }
         }
 
-        private void removeDateRecvBuffer(int length)
+        private void removeDataFromRecvBuffer(int length)
         {
             if (this.recvBufferWritePos - length < 0)
             {
@@ -1002,7 +1002,7 @@ namespace RalvaRo
 
         private void doit(byte[] buffer)
         {
-            addDateToRecvBuffer(buffer);
+            addDataToRecvBuffer(buffer);
             byte[] outdata;
             byte[] outtype;
             while (true)
@@ -1025,7 +1025,7 @@ namespace RalvaRo
                 byte[] m_data = new byte[(long)(outdatalen)];
                 Array.Copy(outdata, m_data, m_data.Length);
 
-                removeDateRecvBuffer(decodellen);
+                removeDataFromRecvBuffer(decodellen);
                 #region 接收
                 if (type == ptt.rr.LoginAck.Descriptor.FullName)
                 {
