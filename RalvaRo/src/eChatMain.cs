@@ -990,7 +990,7 @@ namespace RalvaRo
             {
                 byte[] recvbuffer = e.Client.DatagramByte;
 
-                doit(recvbuffer);
+                handleRecvData(recvbuffer);
 
             }
             catch (Exception ex)
@@ -1000,7 +1000,7 @@ namespace RalvaRo
 
         }
 
-        private void doit(byte[] buffer)
+        private void handleRecvData(byte[] buffer)
         {
             addDataToRecvBuffer(buffer);
             byte[] outdata;
@@ -1012,9 +1012,9 @@ namespace RalvaRo
                 uint outdatalen;
                 uint outtypelen;
 
-                int decodellen = ptt.Pttpro.packet_decode_to(recvBuffer, (uint)(recvBufferWritePos), outdata, (uint)outdata.Length, out outdatalen, outtype, (uint)outtype.Length, out outtypelen, 0);
+                int decodelen = ptt.Pttpro.packet_decode_to(recvBuffer, (uint)(recvBufferWritePos), outdata, (uint)outdata.Length, out outdatalen, outtype, (uint)outtype.Length, out outtypelen, 0);
 
-                if (decodellen <= 0)
+                if (decodelen <= 0)
                 {
                     break;
                 }
@@ -1025,7 +1025,7 @@ namespace RalvaRo
                 byte[] m_data = new byte[(long)(outdatalen)];
                 Array.Copy(outdata, m_data, m_data.Length);
 
-                removeDataFromRecvBuffer(decodellen);
+                removeDataFromRecvBuffer(decodelen);
                 #region 接收
                 if (type == ptt.rr.LoginAck.Descriptor.FullName)
                 {
