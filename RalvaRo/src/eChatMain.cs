@@ -2161,20 +2161,20 @@ namespace RalvaRo
         /// <summary>
         /// 添加组织机构
         /// </summary>
-        /// <param name="p"></param>
+        /// <param name="did"></param>
         /// <param name="department"></param>
-        private void AddDepartmentList(uint p, DepartmentEntity department)
+        private void AddDepartmentList(uint did, DepartmentEntity department)
         {
             if (DepartmentList == null)
             {
                 DepartmentList = new Dictionary<uint, DepartmentEntity>();
             }
-            if (DepartmentList.ContainsKey(p))
+            if (DepartmentList.ContainsKey(did))
             {
-                DepartmentList[p] = department;
+                DepartmentList[did] = department;
                 return;
             }
-            DepartmentList.Add(p, department);
+            DepartmentList.Add(did, department);
         }
 
         /// <summary>
@@ -2193,35 +2193,35 @@ namespace RalvaRo
         /// <summary>
         /// 添加队列
         /// </summary>
-        /// <param name="p"></param>
+        /// <param name="gid"></param>
         /// <param name="group"></param>
-        private void AddGroupList(uint p, MsgGroup group)
+        private void AddGroupList(uint gid, MsgGroup group)
         {
             if (GroupList == null)
             {
                 GroupList = new Dictionary<uint, MsgGroup>();
             }
-            if (GroupList.ContainsKey(p))
+            if (GroupList.ContainsKey(gid))
             {
-                GroupList[p] = group;
+                GroupList[gid] = group;
                 return;
             }
-            GroupList.Add(p, group);
+            GroupList.Add(gid, group);
         }
 
         /// <summary>
         /// 添加队列成员
         /// </summary>
-        /// <param name="p"></param>
+        /// <param name="uid"></param>
         /// <param name="user"></param>
-        private void AddMemberList(uint p, MsgUser user)
+        private void AddMemberList(uint uid, MsgUser user)
         {
-            if (MemberList.ContainsKey(p))
+            if (MemberList.ContainsKey(uid))
             {
-                MemberList[p] = user;
+                MemberList[uid] = user;
                 return;
             }
-            MemberList.Add(p, user);
+            MemberList.Add(uid, user);
         }
         /// <summary>
         /// 保存用户当前队列
@@ -2240,30 +2240,30 @@ namespace RalvaRo
         /// <summary>
         /// 保存队列
         /// </summary>
-        /// <param name="p"></param>
+        /// <param name="did"></param>
         /// <param name="uids"></param>
-        private void AddDepMemberList(uint p, List<uint> uids)
+        private void AddDepMemberList(uint did, List<uint> uids)
         {
-            if (DepMemberList.ContainsKey(p))
+            if (DepMemberList.ContainsKey(did))
             {
-                DepMemberList[p] = uids;
+                DepMemberList[did] = uids;
                 return;
             }
-            DepMemberList.Add(p, uids);
+            DepMemberList.Add(did, uids);
         }
         /// <summary>
         /// 保存队列成员
         /// </summary>
-        /// <param name="p"></param>
+        /// <param name="gid"></param>
         /// <param name="uids"></param>
-        private void AddGroupMemberList(uint p, List<uint> uids)
+        private void AddGroupMemberList(uint gid, List<uint> uids)
         {
-            if (GroupMemberList.ContainsKey(p))
+            if (GroupMemberList.ContainsKey(gid))
             {
-                GroupMemberList[p] = uids;
+                GroupMemberList[gid] = uids;
                 return;
             }
-            GroupMemberList.Add(p, uids);
+            GroupMemberList.Add(gid, uids);
         }
 
         #region 全局热键设定
