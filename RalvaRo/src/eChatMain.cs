@@ -1796,9 +1796,9 @@ namespace RalvaRo
                             ingroup.Add(item.uid);
                         }
                     }
-                    foreach (uint gid in m.ingroups)
+                    foreach (uint uid in m.ingroups)
                     {
-                        AddOnlineUids(gid, m.gid);
+                        AddOnlineUids(uid, m.gid);
                     }
                     AddGroupMemberList(m.gid, ingroup);
                 }
@@ -2306,8 +2306,8 @@ namespace RalvaRo
             int mixerCount = MixerControl.mixerGetNumDevs();
             for (int mixerIndex = 0; mixerIndex < mixerCount; mixerIndex++)
             {
-                int micvolme = MixerControl.GetMicRecordVolume(mixerIndex); //一个机子上有2个设备返回音量，而另一个为-1，还没找到原因。
-                if (micvolme > -1)
+                int micVolume = MixerControl.GetMicRecordVolume(mixerIndex); //一个机子上有2个设备返回音量，而另一个为-1，还没找到原因。
+                if (micVolume > -1)
                 {
                     _MixerID = mixerIndex;
                     MixerControl.SetMicMute(_MixerID, false);
@@ -2325,8 +2325,8 @@ namespace RalvaRo
                 int mixerCount = MixerControl.mixerGetNumDevs();
                 for (int mixerIndex = 0; mixerIndex < mixerCount; mixerIndex++)
                 {
-                    int micvolme = MixerControl.GetMainVolume(mixerIndex); //一个机子上有N个设备返回音量，而另一个为-1，还没找到原因。
-                    if (micvolme > -1)
+                    int mainVolume = MixerControl.GetMainVolume(mixerIndex); //一个机子上有N个设备返回音量，而另一个为-1，还没找到原因。
+                    if (mainVolume > -1)
                     {
                         _PlayerID = mixerIndex;
                         MixerControl.SetWaveOutVolume(_PlayerID, 100);
