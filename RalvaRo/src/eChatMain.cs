@@ -1254,9 +1254,9 @@ namespace RalvaRo
         /// <param name="parserBuf"></param>
         internal void pushKickOutDo(byte[] parserBuf)
         {
-            ptt.push.Kickout.Builder chage = new ptt.push.Kickout.Builder();
-            chage.MergeFrom(parserBuf);
-            ptt.push.Kickout k = chage.Build();
+            ptt.push.Kickout.Builder builder = new ptt.push.Kickout.Builder();
+            builder.MergeFrom(parserBuf);
+            ptt.push.Kickout k = builder.Build();
 
             ResultEventArgs args = new ResultEventArgs();
             args.remark = k.Reason;
@@ -1285,9 +1285,9 @@ namespace RalvaRo
                 sp.Play();
                 sp.Dispose();
             }
-            ptt.push.LostMic.Builder chage = new ptt.push.LostMic.Builder();
-            chage.MergeFrom(parserBuf);
-            ptt.push.LostMic mm = chage.Build();
+            ptt.push.LostMic.Builder builder = new ptt.push.LostMic.Builder();
+            builder.MergeFrom(parserBuf);
+            ptt.push.LostMic mm = builder.Build();
 
             ResultEventArgs args = new ResultEventArgs();
             args.result = (int)mm.Gid;
@@ -1310,9 +1310,9 @@ namespace RalvaRo
             try
             {          
                 isMemberSpeaking = true;
-                ptt.push.MemberGetMic.Builder chage = new ptt.push.MemberGetMic.Builder();
-                chage.MergeFrom(parserBuf);
-                ptt.push.MemberGetMic mm = chage.Build();
+                ptt.push.MemberGetMic.Builder builder = new ptt.push.MemberGetMic.Builder();
+                builder.MergeFrom(parserBuf);
+                ptt.push.MemberGetMic mm = builder.Build();
 
                 MemberOfGroupEventArgs args = new MemberOfGroupEventArgs();
                 args.Gid = mm.Gid;
@@ -1357,9 +1357,9 @@ namespace RalvaRo
             try
             {                
                 isMemberSpeaking = false;
-                ptt.push.MemberLostMic.Builder chage = new ptt.push.MemberLostMic.Builder();
-                chage.MergeFrom(parserBuf);
-                ptt.push.MemberLostMic mm = chage.Build();
+                ptt.push.MemberLostMic.Builder builder = new ptt.push.MemberLostMic.Builder();
+                builder.MergeFrom(parserBuf);
+                ptt.push.MemberLostMic mm = builder.Build();
 
                 MemberOfGroupEventArgs args = new MemberOfGroupEventArgs();
                 args.Gid = mm.Gid;
@@ -1396,9 +1396,9 @@ namespace RalvaRo
 
         internal void pushMembersChangeDo(byte[] parserBuf)
         {
-            ptt.push.MembersChanged.Builder chage = new ptt.push.MembersChanged.Builder();
-            chage.MergeFrom(parserBuf);
-            ptt.push.MembersChanged mm = chage.Build();
+            ptt.push.MembersChanged.Builder builder = new ptt.push.MembersChanged.Builder();
+            builder.MergeFrom(parserBuf);
+            ptt.push.MembersChanged mm = builder.Build();
 
             List<MsgMemberChanged> list = new List<MsgMemberChanged>();
             foreach (var d in mm.ChangesList)
@@ -1501,9 +1501,9 @@ namespace RalvaRo
         /// <param name="parserBuf"></param>
         internal void pushConfigureDo(byte[] parserBuf)
         {
-            ptt.push.Reconfigured.Builder chage = new ptt.push.Reconfigured.Builder();
-            chage.MergeFrom(parserBuf);
-            ptt.push.Reconfigured c = chage.Build();
+            ptt.push.Reconfigured.Builder builder = new ptt.push.Reconfigured.Builder();
+            builder.MergeFrom(parserBuf);
+            ptt.push.Reconfigured c = builder.Build();
 
             ConfigureEventArgs args = new ConfigureEventArgs();
             MsgConfigure conf = BLL.common.TurnToMsgConfigure(c.Conf);
@@ -1518,9 +1518,9 @@ namespace RalvaRo
 
         internal void pushUsersChangedDo(byte[] parserBuf)
         {
-            ptt.push.UsersChanged.Builder chage = new ptt.push.UsersChanged.Builder();
-            chage.MergeFrom(parserBuf);
-            ptt.push.UsersChanged c = chage.Build();
+            ptt.push.UsersChanged.Builder builder = new ptt.push.UsersChanged.Builder();
+            builder.MergeFrom(parserBuf);
+            ptt.push.UsersChanged c = builder.Build();
 
             UsersChangedEventArgs args = new UsersChangedEventArgs();
 
