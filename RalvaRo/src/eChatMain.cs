@@ -1217,8 +1217,7 @@ namespace RalvaRo
             JavaScriptArray RmGroupJSonList = new JavaScriptArray();
             foreach (ptt.Group g in groupslist.UpdateGroupsList)
             {
-                MsgGroup d = new MsgGroup();
-                d = BLL.common.TurnToMsgGroup(g);
+                MsgGroup d = BLL.common.TurnToMsgGroup(g);
                 AddGroupList(d.gid, d);
                 UpdateGroupList.Add(d);
                 //构造json
@@ -1409,8 +1408,7 @@ namespace RalvaRo
                 JavaScriptArray rmarr = new JavaScriptArray();
                 JavaScriptArray updatearr = new JavaScriptArray();
 
-                MsgMemberChanged m = new MsgMemberChanged();
-                m = BLL.common.TurnToMsgMemberChanged(d);
+                MsgMemberChanged m = BLL.common.TurnToMsgMemberChanged(d);
                 list.Add(m);
 
                 uint gid = m.gid;
@@ -1528,8 +1526,7 @@ namespace RalvaRo
             JavaScriptArray jarr = new JavaScriptArray();
             foreach (ptt.User g in c.UsersList)
             {
-                MsgUser m = new MsgUser();
-                m = BLL.common.TurnToMsgUser(g);
+                MsgUser m = BLL.common.TurnToMsgUser(g);
                 UsersList.Add(m);
                 //构造json
                 JavaScriptObject jObj1 = new JavaScriptObject();
@@ -1641,8 +1638,7 @@ namespace RalvaRo
                 if (q.Result == Constants.E_SUCCESS)
                 {
                     ptt.Department d = q.Department;
-                    DepartmentEntity dEntity = new DepartmentEntity();
-                    dEntity = BLL.common.TurnToMsgDepartment(d);
+                    DepartmentEntity dEntity = BLL.common.TurnToMsgDepartment(d);
 
                     args.Department = dEntity;
                     if (DepartmentList == null)
@@ -1702,8 +1698,7 @@ namespace RalvaRo
                 {
                     if (!GroupList.ContainsKey(g.Gid))
                     {
-                        MsgGroup m = new MsgGroup();
-                        m = BLL.common.TurnToMsgGroup(g);
+                        MsgGroup m = BLL.common.TurnToMsgGroup(g);
 
                         AddGroupList(m.gid, m);
 
@@ -1748,8 +1743,7 @@ namespace RalvaRo
                 List<MsgGroupMembers> gmlist = new List<MsgGroupMembers>();
                 foreach (var d in q.MembersList)//这个队列的所有成员
                 {
-                    MsgGroupMembers m = new MsgGroupMembers();
-                    m = BLL.common.TurnToMsgGroupMembers(d);
+                    MsgGroupMembers m = BLL.common.TurnToMsgGroupMembers(d);
                     gmlist.Add(m);
                     //构造json
                     JavaScriptArray jarray = new JavaScriptArray();
@@ -1826,8 +1820,7 @@ namespace RalvaRo
                 List<DepartmentMembers> dmlist = new List<DepartmentMembers>();
                 foreach (var d in q.MembersList)
                 {
-                    DepartmentMembers m = new DepartmentMembers();
-                    m = BLL.common.TurnToDepartmentMembers(d);
+                    DepartmentMembers m = BLL.common.TurnToDepartmentMembers(d);
                     dmlist.Add(m);
                     List<uint> ingroup = new List<uint>();
                     foreach (MsgUser item in m.MembersList)
