@@ -919,8 +919,6 @@ namespace RalvaRo
             ResultEventArgs args = new ResultEventArgs();
             args.result = 1; //1是断开
             args.remark = "网络已断开";
-            MSockExitType hh = e.Client.TypeOfExit;//看看是被客户端关闭的，还是服务端
-
             if (OnConnected != null)
             {
                 OnConnected(this, args);
@@ -1133,12 +1131,7 @@ namespace RalvaRo
                 }
 
                 #endregion
-
-                m_data = null;
-                outtypebytes = null;
             }
-            outdata = null;
-            outtype = null;
         }
 
         private void clearRecvBuffer()
@@ -2404,7 +2397,7 @@ namespace RalvaRo
         /// <returns>结果为JSON对象{f:[],o:{}}，f标示Files,o标示配置信息Option，格式为{id:filename, n:showName,min:minTime,max:maxTime,t:, u:}</returns>
         public string GetRecordList(uint groupID, string timestr, string speakerName, int pageIndex, out int pageCount)
         {
-            DateTime createtime = new DateTime();
+            DateTime createtime;
             DateTime.TryParse(timestr, out createtime);
             return SqliteHelp.QuerySpeakRecord(groupID, createtime, speakerName, pageIndex, out pageCount);
         }
@@ -2439,10 +2432,8 @@ namespace RalvaRo
                 {
 
                     int pp = 0;
-                    int ccc = 0;
                     while (pp < all_data.Length)
                     {
-                        ccc++;
                         byte[] psize = new byte[4];
                         Array.Copy(all_data, pp, psize, 0, 4);
                         int presize = BitConverter.ToInt32(psize, 0);
@@ -2599,10 +2590,8 @@ namespace RalvaRo
                 if (all_data != null && all_data.Length > 0)
                 {
                     int pp = 0;
-                    int ccc = 0;
                     while (pp < all_data.Length)
                     {
-                        ccc++;
                         byte[] psize = new byte[4];
                         Array.Copy(all_data, pp, psize, 0, 4);
                         int presize = BitConverter.ToInt32(psize, 0);

@@ -14,21 +14,11 @@ namespace ShanliTech.TCPFrameWork
     public delegate void NetEventConnectServerFail(object sender, Exception e);
 
     /// <summary>
-    /// 连接是怎样断开的
-    /// </summary>
-    public enum MSockExitType
-    {
-        NormalExit,     //本端关闭
-        ExceptionExit,  //服务端关闭或网络异常
-    }
-
-    /// <summary>
-    /// 一个连接会话：最近收到的数据，断开方式
+    /// 一个连接会话：最近收到的数据
     /// </summary>
     public class Session
     {
         public byte[] DatagramByte { get; internal set; }
-        public MSockExitType TypeOfExit { get; internal set; }
     }
 
     public class NetEventArgs : EventArgs
@@ -136,7 +126,7 @@ namespace ShanliTech.TCPFrameWork
         }
 
         /// <summary>
-        /// 关闭连接；连接着时通知 DisConnectedServer（TypeOfExit = NormalExit）
+        /// 关闭连接；连接着时通知 DisConnectedServer
         /// </summary>
         public void Close()
         {
@@ -148,7 +138,6 @@ namespace ShanliTech.TCPFrameWork
                 return;
             }
             bool wasConnected = s.Connected;
-            se.TypeOfExit = MSockExitType.NormalExit;
             try
             {
                 if (wasConnected)
@@ -180,7 +169,6 @@ namespace ShanliTech.TCPFrameWork
                 {
                     if (socket == s)
                     {
-                        se.TypeOfExit = MSockExitType.ExceptionExit;
                         if (OnSocketError != null)
                         {
                             OnSocketError(this, new NetEventArgs(se));
@@ -195,7 +183,6 @@ namespace ShanliTech.TCPFrameWork
                     {
                         socket = null;
                         s.Close();
-                        se.TypeOfExit = MSockExitType.ExceptionExit;
                         if (DisConnectedServer != null)
                         {
                             DisConnectedServer(this, new NetEventArgs(se));
