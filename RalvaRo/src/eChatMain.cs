@@ -1010,17 +1010,17 @@ namespace RalvaRo
                 uint outdatalen;
                 uint outtypelen;
 
-                int decodelen = ptt.Pttpro.packet_decode_to(recvBuffer, (uint)(recvBufferWritePos), outdata, (uint)outdata.Length, out outdatalen, outtype, (uint)outtype.Length, out outtypelen, 0);
+                int decodelen = ptt.Pttpro.packet_decode_to(recvBuffer, (uint)recvBufferWritePos, outdata, (uint)outdata.Length, out outdatalen, outtype, (uint)outtype.Length, out outtypelen, 0);
 
                 if (decodelen <= 0)
                 {
                     break;
                 }
-                byte[] outtypebytes = new byte[(long)(outtypelen)];
+                byte[] outtypebytes = new byte[outtypelen];
                 Array.Copy(outtype, outtypebytes, outtypebytes.Length);
                 string type = System.Text.Encoding.Default.GetString(outtypebytes).TrimEnd('\0');
 
-                byte[] m_data = new byte[(long)(outdatalen)];
+                byte[] m_data = new byte[outdatalen];
                 Array.Copy(outdata, m_data, m_data.Length);
 
                 removeDataFromRecvBuffer(decodelen);
