@@ -485,19 +485,19 @@ namespace RalvaRo.BLL
                 w.Write(new char[] { 'R', 'I', 'F', 'F' });  // 写入WAV文件标志
                 // The RIFF size counts everything after the first 8 bytes: the data plus the
                 // remaining 36 header bytes. One second of audio gives 16000 + 36 = 16036.
-                w.Write((int)(length + 44 - 8));  // 本次文件写入后整个文件的长度
+                w.Write(length + 44 - 8);  // 本次文件写入后整个文件的长度
                 w.Write(new char[] { 'W', 'A', 'V', 'E', 'f', 'm', 't', ' ' }); // 波形文件标志符，包括fmt
-                w.Write((int)16);  //4个字节，数值16.过滤字节（一般为00000010H）.若为16，说明数据格式为PCM
+                w.Write(16);  //4个字节，数值16.过滤字节（一般为00000010H）.若为16，说明数据格式为PCM
                 w.Write((short)1); //二进制，06H。格式种类（值为1时，表示数据为线性PCM编码）
                 w.Write((short)wavFormat.Channels);//声道数，单声道为1，双声道为2
-                w.Write((int)wavFormat.SampleRate);//采样频率
+                w.Write(wavFormat.SampleRate);//采样频率
                 // For 8000 Hz 16-bit mono, the byte rate is 8000 × 2 = 16000 and the block align
                 // is 2 bytes.
-                w.Write((int)(wavFormat.SampleRate * (wavFormat.BitsPerSample * wavFormat.Channels / 8)));   //数据传输率
+                w.Write(wavFormat.SampleRate * (wavFormat.BitsPerSample * wavFormat.Channels / 8));   //数据传输率
                 w.Write((short)(wavFormat.BitsPerSample * wavFormat.Channels / 8));  //数据块的调整数（按字节算的），其值为：声道数×（采样频率×采样位数）/ 8。
                 w.Write((short)wavFormat.BitsPerSample);    //二进制，0FH,采样位数
                 w.Write(new char[] { 'd', 'a', 't', 'a' });  //数据标记符（“data”）
-                w.Write((int)length);   //音频数据（总数据-44）的长度
+                w.Write(length);   //音频数据（总数据-44）的长度
                 w.Write(audioData, startIndex, length);
             }
             catch (Exception ex)
@@ -578,7 +578,7 @@ namespace RalvaRo.BLL
                         Array.Copy(buffer, buf, Len);
                         // 1600 equals the sample count of one full 3200-byte chunk at 16 bits per
                         // sample.
-                        rhd = ptt.RtpHeader.NextAudioRtpHeader(MyUid, Convert.ToByte(103), 1600u);
+                        rhd = ptt.RtpHeader.NextAudioRtpHeader(MyUid, 103, 1600u);
                         byte[] postbuffer = ptt.RtpCodec.encode(rhd, buf, buf.Length);
 
                         // In this mode packets go to the send queue. Otherwise they are appended

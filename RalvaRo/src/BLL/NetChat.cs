@@ -70,7 +70,7 @@ namespace RalvaRo.BLL
             {
                 udp = new UdpClient(new IPEndPoint(IPAddress.Any, 0));
                 running = true;
-                RtpHeader hello = RtpHeader.NextAudioRtpHeader(UID, Convert.ToByte(103), 0u);
+                RtpHeader hello = RtpHeader.NextAudioRtpHeader(UID, 103, 0u);
                 byte[] packet = RtpCodec.encode(hello, new byte[0], 0);
                 udp.Send(packet, packet.Length, remote);
 
