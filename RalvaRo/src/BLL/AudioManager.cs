@@ -158,7 +158,6 @@ namespace RalvaRo.BLL
                     waveProvider.AddSamples(buffer, 0, len);
                 }
                 //只行每次播放的语音长度
-                buffer = null;
                 // Holds how much received audio is still waiting to play.
                 PlayTimeSpan = waveProvider.BufferedDuration;
             }
@@ -538,7 +537,6 @@ namespace RalvaRo.BLL
                     OnSpeakRecord(gid, DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"), username, filename);
                 }
             }
-            buffer = null;
         }
 
         #endregion
@@ -599,7 +597,6 @@ namespace RalvaRo.BLL
                                 PostAudioData = new byte[EvrcAudioData.Length + postbuffer.Length];
                                 EvrcAudioData.CopyTo(PostAudioData, n);
                                 n = EvrcAudioData.Length;
-                                EvrcAudioData = null;
                             }
                             postbuffer.CopyTo(PostAudioData, n);
                         }
@@ -620,18 +617,14 @@ namespace RalvaRo.BLL
                             EvrcRecordBuffer = new byte[EvrcPostBuffe.Length + 4 + length];
                             EvrcPostBuffe.CopyTo(EvrcRecordBuffer, i);
                             i = EvrcPostBuffe.Length;
-                            EvrcPostBuffe = null;
                         }
                         //写入byte[数据流长度，数据]的格式
-                        byte[] lens = new byte[4];
                         // BitConverter uses machine byte order, so a stored clip reads back
                         // correctly only on the same byte order.
-                        lens = BitConverter.GetBytes(length);
+                        byte[] lens = BitConverter.GetBytes(length);
                         lens.CopyTo(EvrcRecordBuffer, i);
-                        i += 4; lens = null;
+                        i += 4;
                         buf.CopyTo(EvrcRecordBuffer, i);
-
-                        buf = null;
                     }
                 }
                 catch (Exception ex)
