@@ -592,11 +592,11 @@ namespace RalvaRo.BLL
                             }
                             else
                             {
-                                byte[] EvrcAudioData = new byte[PostAudioData.Length];
-                                PostAudioData.CopyTo(EvrcAudioData, 0);
-                                PostAudioData = new byte[EvrcAudioData.Length + postbuffer.Length];
-                                EvrcAudioData.CopyTo(PostAudioData, n);
-                                n = EvrcAudioData.Length;
+                                byte[] oldPostAudioData = new byte[PostAudioData.Length];
+                                PostAudioData.CopyTo(oldPostAudioData, 0);
+                                PostAudioData = new byte[oldPostAudioData.Length + postbuffer.Length];
+                                oldPostAudioData.CopyTo(PostAudioData, n);
+                                n = oldPostAudioData.Length;
                             }
                             postbuffer.CopyTo(PostAudioData, n);
                         }
@@ -612,11 +612,11 @@ namespace RalvaRo.BLL
                         }
                         else
                         {
-                            byte[] EvrcPostBuffe = new byte[EvrcRecordBuffer.Length];
-                            EvrcRecordBuffer.CopyTo(EvrcPostBuffe, 0);
-                            EvrcRecordBuffer = new byte[EvrcPostBuffe.Length + 4 + length];
-                            EvrcPostBuffe.CopyTo(EvrcRecordBuffer, i);
-                            i = EvrcPostBuffe.Length;
+                            byte[] oldRecordBuffer = new byte[EvrcRecordBuffer.Length];
+                            EvrcRecordBuffer.CopyTo(oldRecordBuffer, 0);
+                            EvrcRecordBuffer = new byte[oldRecordBuffer.Length + 4 + length];
+                            oldRecordBuffer.CopyTo(EvrcRecordBuffer, i);
+                            i = oldRecordBuffer.Length;
                         }
                         //写入byte[数据流长度，数据]的格式
                         // BitConverter uses machine byte order, so a stored clip reads back
