@@ -430,21 +430,21 @@ namespace RalvaRo.BLL
                 //分割数据
                 while (j < bFile.Length)
                 {
-                    byte[] LTemp = new byte[4];
-                    Array.Copy(bFile, j, LTemp, 0, 4);
+                    byte[] lenBytes = new byte[4];
+                    Array.Copy(bFile, j, lenBytes, 0, 4);
 
-                    int len = BitConverter.ToInt32(LTemp, 0);
-                    byte[] LTemp2 = new byte[len];
-                    Array.Copy(bFile, j + 4, LTemp2, 0, len);
+                    int len = BitConverter.ToInt32(lenBytes, 0);
+                    byte[] packet = new byte[len];
+                    Array.Copy(bFile, j + 4, packet, 0, len);
                     j = j + 4 + len;
 
                     // 16000 samples leaves room for 2 s of 8 kHz audio per packet.
                     short[] pcmdata = new short[pcmwordsSize];
-                    int Len = Evrcc.evrcc.evrc_decoder_decode_from_packet(DecoderIntPtr, LTemp2, (uint)LTemp2.Length, pcmdata, (uint)pcmdata.Length);
-                    if (Len > 0)
+                    int samples = Evrcc.evrcc.evrc_decoder_decode_from_packet(DecoderIntPtr, packet, (uint)packet.Length, pcmdata, (uint)pcmdata.Length);
+                    if (samples > 0)
                     {
-                        byte[] buffer = new byte[Len * 2];
-                        Buffer.BlockCopy(pcmdata, 0, buffer, 0, Len * 2);
+                        byte[] buffer = new byte[samples * 2];
+                        Buffer.BlockCopy(pcmdata, 0, buffer, 0, samples * 2);
 
                         qu.Enqueue(buffer);
                         i += buffer.Length;
@@ -455,9 +455,9 @@ namespace RalvaRo.BLL
                 int n = 0;
                 while (qu.Count > 0)
                 {
-                    byte[] xbf = (byte[])qu.Dequeue();
-                    Array.Copy(xbf, 0, buf, n, xbf.Length);
-                    n += xbf.Length;
+                    byte[] pcm = (byte[])qu.Dequeue();
+                    Array.Copy(pcm, 0, buf, n, pcm.Length);
+                    n += pcm.Length;
                 }
                 WriteWavFile(format, buf, 0, buf.Length, filePath);
             }
@@ -639,11 +639,11 @@ namespace RalvaRo.BLL
             try
             {
                 short[] pcmdata = new short[pcmwordsSize];
-                int Len = Evrcc.evrcc.evrc_decoder_decode_from_packet(DecoderIntPtr, audioBuffer, (uint)audioBuffer.Length, pcmdata, (uint)pcmdata.Length);
-                if (Len > 0)
+                int samples = Evrcc.evrcc.evrc_decoder_decode_from_packet(DecoderIntPtr, audioBuffer, (uint)audioBuffer.Length, pcmdata, (uint)pcmdata.Length);
+                if (samples > 0)
                 {
-                    byte[] buffer = new byte[Len * 2];
-                    Buffer.BlockCopy(pcmdata, 0, buffer, 0, Len * 2);
+                    byte[] buffer = new byte[samples * 2];
+                    Buffer.BlockCopy(pcmdata, 0, buffer, 0, samples * 2);
 
                     AddPlayFrame(buffer, buffer.Length);
                 }
