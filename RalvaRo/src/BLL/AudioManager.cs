@@ -541,7 +541,7 @@ namespace RalvaRo.BLL
 
         #endregion
 
-        #region Helper mehtod
+        #region Helper method
 
         private void initFormat()
         {
