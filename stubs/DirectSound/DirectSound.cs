@@ -1,5 +1,5 @@
 // Stand-in for Microsoft.DirectX.DirectSound (Managed DirectX), which is Windows-only and not
-// served. It holds only the members Recording (001, recording.cs) calls: one capture device, a
+// served. It holds only the members Recording (DyPlay, recording.cs) calls: one capture device, a
 // looping capture buffer that fills with silence at the format's byte rate, and notification
 // positions that signal their events as the capture position passes them.
 using System;

@@ -1,5 +1,5 @@
 /*
- * Stand-in for DyVdvr.dll, the video/audio renderer that DyVdvrAPI.cs (001) imports:
+ * Stand-in for DyVdvr.dll, the video/audio renderer that DyVdvrAPI.cs (DyPlay) imports:
  * playinit, play, DrawPic, uninit. The real renderer decodes and draws; this one only keeps
  * each channel's state and counts what it is handed, so the control's code runs and a test
  * can see the frames that reached the renderer (DyVdvr_frames).

@@ -1,4 +1,4 @@
-// Stands for the video server and vehicle terminal that DyPlay (001) connects to; see Terminal.cs.
+// Stands for the video server and vehicle terminal that DyPlay connects to; see Terminal.cs.
 // mono bin/VideoServer.exe <address> <port> <terminal number> <user> <password> <SD-card folder>
 // Lines on standard input: "off" takes the terminal offline (0x00), "on" brings it back (0x01).
 using System;

@@ -1,4 +1,4 @@
-// Stands for the video server that DyPlay (001) connects to and the vehicle terminal behind it:
+// Stands for the video server that DyPlay connects to and the vehicle terminal behind it:
 // the project's own TcpServer with the frames of agreement 1 (ByteBase), laid out as DyPlay's
 // tcpClient_TcpRevMsg and its dialogs read them. The terminal's SD card is a folder: /mnt/<path>
 // on the card is <folder>/<path>.
