@@ -283,7 +283,7 @@ namespace Melvilix.weldeTo.DyPlayControl
                     if (tsbSound.Checked)
                     {
                         bPlaySound = false;
-                        byte[] bytSend = ByteBase.SnedByte((byte)0x37, _strSim, new byte[2]);
+                        byte[] bytSend = ByteBase.SnedByte(0x37, _strSim, new byte[2]);
                         tcpClient.TcpSend(bytSend);
                         tsbSound.Checked = false;
                     }
@@ -513,7 +513,7 @@ namespace Melvilix.weldeTo.DyPlayControl
                     System.Buffer.BlockCopy(bytUserName, 0, bytData, 1, bytUserName.Length);
                     System.Buffer.BlockCopy(bytPassword, 0, bytData, bytUserName.Length + 1, bytPassword.Length);
 
-                    byte[] bytSend = ByteBase.SnedByte((byte)0xe0, _strSim, bytData);
+                    byte[] bytSend = ByteBase.SnedByte(0xe0, _strSim, bytData);
                     tcpClient.TcpSend(bytSend);
                 }
             }
@@ -1167,7 +1167,7 @@ namespace Melvilix.weldeTo.DyPlayControl
 			    DyPlayList.Remove(iIndex);
 
                 //向终端发送视频请求
-                byte[] bytSend = ByteBase.SnedByte((byte)0x72, strSim, new byte[3] { bNo, 0x00, 0x00 });
+                byte[] bytSend = ByteBase.SnedByte(0x72, strSim, new byte[3] { bNo, 0x00, 0x00 });
                 tcpClient.TcpSend(bytSend);
             }
             catch
@@ -1188,7 +1188,7 @@ namespace Melvilix.weldeTo.DyPlayControl
                 if (tcpClient.TcpConYN)
                 {
                     //向终端发送停止监控请求
-                    byte[] bytSend = ByteBase.SnedByte((byte)0x74, strSim, new byte[3] { bNo, 0x00, 0x00 });
+                    byte[] bytSend = ByteBase.SnedByte(0x74, strSim, new byte[3] { bNo, 0x00, 0x00 });
                     tcpClient.TcpSend(bytSend);
                 }
 
@@ -1219,7 +1219,7 @@ namespace Melvilix.weldeTo.DyPlayControl
 	        }
 	        else
 	        {
-		        byte[] bytSend = ByteBase.SnedByte((byte)0xfe, _strSim);
+		        byte[] bytSend = ByteBase.SnedByte(0xfe, _strSim);
                 tcpClient.TcpSend(bytSend);
             }
         }
@@ -1235,13 +1235,13 @@ namespace Melvilix.weldeTo.DyPlayControl
                 if (tsbSound.Checked)
                 {
                     bPlaySound = false;
-                    bytSend = ByteBase.SnedByte((byte)0x37, _strSim, new byte[] { 0x00, 0x00 });
+                    bytSend = ByteBase.SnedByte(0x37, _strSim, new byte[] { 0x00, 0x00 });
                     tcpClient.TcpSend(bytSend);
                     tsbSound.Checked = false;
                 }
                 else
                 {
-                    bytSend = ByteBase.SnedByte((byte)0x36, _strSim, new byte[] { 0x00, 0x00 });
+                    bytSend = ByteBase.SnedByte(0x36, _strSim, new byte[] { 0x00, 0x00 });
                     tcpClient.TcpSend(bytSend);
                     tsbSound.Checked = true;
                     bPlaySound = true;
@@ -1323,7 +1323,7 @@ namespace Melvilix.weldeTo.DyPlayControl
                 fRecord = new frmRecord(_strSim);
                 fRecord.sendData = new frmRecord.SendData(SendByte);
 
-                byte[] bytSend = ByteBase.SnedByte((byte)0x30, _strSim, new byte[] { 0x00, 0x00, 0x00, 0x00 });
+                byte[] bytSend = ByteBase.SnedByte(0x30, _strSim, new byte[] { 0x00, 0x00, 0x00, 0x00 });
                 tcpClient.TcpSend(bytSend);
                 fRecord.ShowDialog();
                 fRecord = null;
@@ -1605,7 +1605,7 @@ namespace Melvilix.weldeTo.DyPlayControl
         {
             if (tcpClient != null && tcpClient.TcpConYN && bDVR)//检测是否已连接
             {
-                byte[] bytSend = ByteBase.SnedByte((byte)0x3B, _strSim,new byte[1]);
+                byte[] bytSend = ByteBase.SnedByte(0x3B, _strSim,new byte[1]);
                 tcpClient.TcpSend(bytSend);
             }
             else

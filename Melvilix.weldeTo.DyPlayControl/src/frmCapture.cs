@@ -65,7 +65,7 @@ namespace Melvilix.weldeTo.DyPlayControl
                 // Mask is "0000" then cameras 4,3,2,1, so camera 1 is the lowest bit: cameras 1
                 // and 3 give "00000101" = 5. On little-endian machines, [0] of GetBytes is the low
                 // byte, so the interval (5 to 100) fits as is.
-                byte[] bytSend = MySocket.ByteBase.SnedByte((byte)0x10, _strSim, new byte[] { System.BitConverter.GetBytes(Convert.ToInt32(strDefine, 2))[0], System.BitConverter.GetBytes(Convert.ToInt32(cboTime.Text))[0] });
+                byte[] bytSend = MySocket.ByteBase.SnedByte(0x10, _strSim, new byte[] { System.BitConverter.GetBytes(Convert.ToInt32(strDefine, 2))[0], System.BitConverter.GetBytes(Convert.ToInt32(cboTime.Text))[0] });
                 if (sendData != null)
                     sendData(bytSend);
                 // Marks that timed capture was requested so closing the form sends the 0x15
@@ -77,13 +77,13 @@ namespace Melvilix.weldeTo.DyPlayControl
             if (chk1.Checked)
             {
                 // Payload is the zero-based camera index, 0 to 3.
-                byte[] bytSend = MySocket.ByteBase.SnedByte((byte)0x80, _strSim, new byte[] { 0 });
+                byte[] bytSend = MySocket.ByteBase.SnedByte(0x80, _strSim, new byte[] { 0 });
                 if (sendData != null)
                     sendData(bytSend);
             }
             if (chk2.Checked)
             {
-                byte[] bytSend = MySocket.ByteBase.SnedByte((byte)0x80, _strSim, new byte[] { 1 });
+                byte[] bytSend = MySocket.ByteBase.SnedByte(0x80, _strSim, new byte[] { 1 });
                 if (sendData != null)
                 {
                     // Waits 100 ms before each camera after the first, so consecutive commands are
@@ -94,7 +94,7 @@ namespace Melvilix.weldeTo.DyPlayControl
             }
             if (chk3.Checked)
             {
-                byte[] bytSend = MySocket.ByteBase.SnedByte((byte)0x80, _strSim, new byte[] { 2 });
+                byte[] bytSend = MySocket.ByteBase.SnedByte(0x80, _strSim, new byte[] { 2 });
                 if (sendData != null)
                 {
                     System.Threading.Thread.Sleep(100);
@@ -103,7 +103,7 @@ namespace Melvilix.weldeTo.DyPlayControl
             }
             if (chk4.Checked)
             {
-                byte[] bytSend = MySocket.ByteBase.SnedByte((byte)0x80, _strSim, new byte[] { 3 });
+                byte[] bytSend = MySocket.ByteBase.SnedByte(0x80, _strSim, new byte[] { 3 });
                 if (sendData != null)
                 {
                     System.Threading.Thread.Sleep(100);
@@ -223,7 +223,7 @@ namespace Melvilix.weldeTo.DyPlayControl
             if (bTime)
             {
                 // Sent only if a timed command went out from this form.
-                byte[] bytSend = MySocket.ByteBase.SnedByte((byte)0x15, _strSim, new byte[] { 0, 0 });
+                byte[] bytSend = MySocket.ByteBase.SnedByte(0x15, _strSim, new byte[] { 0, 0 });
                 if (sendData != null)
                     sendData(bytSend);
             }

@@ -94,7 +94,7 @@ namespace Melvilix.weldeTo.DyPlayControl
 
         private void btnOK_Click(object sender, EventArgs e)
         {
-            byte[] bytSend = ByteBase.SnedByte((byte)0x02, strSim, new byte[] { Convert.ToByte(nudFrame.Value) });
+            byte[] bytSend = ByteBase.SnedByte(0x02, strSim, new byte[] { Convert.ToByte(nudFrame.Value) });
             if (sendData != null)
             {
                 sendData(bytSend);

@@ -191,7 +191,7 @@ namespace Melvilix.weldeTo.DyPlayControl
                 int iLength = Math.Min(iSoundPack, bytSound.Length - i);
                 byte[] bytPack = new byte[iLength];
                 System.Buffer.BlockCopy(bytSound, i, bytPack, 0, iLength);
-                byte[] bytSend = ByteBase.SnedByte((byte)0x05, strSim, bytPack);
+                byte[] bytSend = ByteBase.SnedByte(0x05, strSim, bytPack);
                 if (sendData != null)
                 {
                     sendData(bytSend);
@@ -216,7 +216,7 @@ namespace Melvilix.weldeTo.DyPlayControl
             catch
             {
             }
-            byte[] bytSend = ByteBase.SnedByte((byte)0x31, strSim, new byte[] { 0x00, 0x00, 0x00, 0x00 });
+            byte[] bytSend = ByteBase.SnedByte(0x31, strSim, new byte[] { 0x00, 0x00, 0x00, 0x00 });
             if (sendData != null)
             {
                 sendData(bytSend);

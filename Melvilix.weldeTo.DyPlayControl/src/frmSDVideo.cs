@@ -543,7 +543,7 @@ namespace Melvilix.weldeTo.DyPlayControl
         private void SendClose()
         {
             // Payload is two zero bytes, as for the channel query.
-            byte[] byteSend = ByteBase.SnedByte((byte)0x98, strSim, new byte[2]);
+            byte[] byteSend = ByteBase.SnedByte(0x98, strSim, new byte[2]);
             if (sendData != null)
             {
                 sendData(byteSend);

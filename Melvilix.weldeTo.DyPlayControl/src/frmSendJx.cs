@@ -97,7 +97,7 @@ namespace Melvilix.weldeTo.DyPlayControl
             byte[] data = System.Text.Encoding.ASCII.GetBytes(txtSet.Text);
             byte[] str = new byte[data.Length + 1];
             System.Buffer.BlockCopy(data, 0, str, 0, data.Length);
-            byte[] bytSend = ByteBase.SnedByte((byte)0x65, strSim, str);
+            byte[] bytSend = ByteBase.SnedByte(0x65, strSim, str);
             if (sendData != null)
             {
                 sendData(bytSend);

@@ -114,7 +114,7 @@ namespace Melvilix.weldeTo.DyPlayControl
                                 ///填入升级命令
                                 bytBegin[5] = bytCmd;
                                 ///加入头尾校验生成发送数据
-                                byte[] bytUpdate = ByteBase.SnedByte((byte)11, strSim, bytBegin);
+                                byte[] bytUpdate = ByteBase.SnedByte(11, strSim, bytBegin);
                                 if (sendData != null)
                                 {
                                     sendData(bytUpdate);
@@ -251,7 +251,7 @@ namespace Melvilix.weldeTo.DyPlayControl
                                     ///拷贝最后发送的数据到数组
                                     Buffer.BlockCopy(bytFile, i * iPackLength, bytUpgrade, 0, iValue);
                                     ///生成设备识别数据
-                                    byte[] bytSend = ByteBase.SnedByte((byte)145, strSim, bytUpgrade);
+                                    byte[] bytSend = ByteBase.SnedByte(145, strSim, bytUpgrade);
                                     if (sendData != null)
                                     {
                                         sendData(bytSend);
@@ -264,7 +264,7 @@ namespace Melvilix.weldeTo.DyPlayControl
                                     ///拷贝发送的数据到数组
                                     Buffer.BlockCopy(bytFile, i * iPackLength, bytUpgrade, 0, iPackLength);
                                     ///生成设备识别数据
-                                    byte[] bytSend = ByteBase.SnedByte((byte)145, strSim, bytUpgrade);
+                                    byte[] bytSend = ByteBase.SnedByte(145, strSim, bytUpgrade);
                                     if (sendData != null)
                                     {
                                         sendData(bytSend);
@@ -279,7 +279,7 @@ namespace Melvilix.weldeTo.DyPlayControl
                                 // After every chunk a frame with command 254 and no payload
                                 // follows. The 20 ms sleep then paces the loop, so 100 packets
                                 // take at least 2 seconds.
-                                byte[] bytYanShi = ByteBase.SnedByte((byte)254, strSim);
+                                byte[] bytYanShi = ByteBase.SnedByte(254, strSim);
                                 if (sendData != null)
                                 {
                                     sendData(bytYanShi);
@@ -296,7 +296,7 @@ namespace Melvilix.weldeTo.DyPlayControl
                             label1.Left = (this.Width - label1.Width) / 2;
                         }));
                         ///重发
-                        byte[] bytFileRepeatSend = ByteBase.SnedByte((byte)12, strSim, new byte[2]);
+                        byte[] bytFileRepeatSend = ByteBase.SnedByte(12, strSim, new byte[2]);
                         if (sendData != null)
                         {
                             sendData(bytFileRepeatSend);
@@ -450,7 +450,7 @@ namespace Melvilix.weldeTo.DyPlayControl
             Buffer.BlockCopy(bytDataLength, 0, bytMsg, 7, 2);
             Buffer.BlockCopy(bytData, 0, bytMsg, 9, iLeng);
             ///生成设备识别数据
-            byte[] bytSend = ByteBase.SnedByte((byte)144, strSim, bytMsg);
+            byte[] bytSend = ByteBase.SnedByte(144, strSim, bytMsg);
             // The first frame stored for an index is kept, and a repeated index does not overwrite
             // it.
             if (!UpdataByte.ContainsKey(iPack))
@@ -472,7 +472,7 @@ namespace Melvilix.weldeTo.DyPlayControl
             if (rdoCJ.Checked)
             {
                 ///升级命令
-                byte[] bytUpdat = ByteBase.SnedByte((byte)105, strSim, new byte[2]);
+                byte[] bytUpdat = ByteBase.SnedByte(105, strSim, new byte[2]);
                 if (sendData != null)
                 {
                     sendData(bytUpdat);
@@ -481,7 +481,7 @@ namespace Melvilix.weldeTo.DyPlayControl
             else
             {
                 // The screen is queried with command 44 and the fixed payload 02 00 00.
-                byte[] bytSend = ByteBase.SnedByte((byte)44, strSim, new byte[3] { (byte)0x02, (byte)0x00, (byte)0x00 });
+                byte[] bytSend = ByteBase.SnedByte(44, strSim, new byte[3] { 0x02, 0x00, 0x00 });
                 if (sendData != null)
                 {
                     sendData(bytSend);
