@@ -714,7 +714,7 @@ namespace Melvilix.weldeTo.DyPlayControl
 
 					        if (dyVdvrList.TryGetValue(strDyKey, out iDyIndex))
 					        {
-						        dyVdvr[iDyIndex].iFrame = Convert.ToInt32(bytData[16]);
+						        dyVdvr[iDyIndex].iFrame = bytData[16];
 					        }
 				        }
 			        }
@@ -903,7 +903,7 @@ namespace Melvilix.weldeTo.DyPlayControl
 						}
 						String strName = System.Text.Encoding.ASCII.GetString(bytName);
 						String[] strNames = strName.Split(new char[] { '/' });
-						String strFileName = Path.GetFileName(strNames[5].ToString());
+						String strFileName = Path.GetFileName(strNames[5]);
 						String strPath = Path.Combine(_strSDPath, strFileName);
 						if (!IsFileInFolder(_strSDPath, strFileName, strPath))
 						{
@@ -963,7 +963,7 @@ namespace Melvilix.weldeTo.DyPlayControl
 
                             this.Invoke(new EventHandler((sender1, e1) => 
 						    {
-							    fSDVideo.addTree(strDate[2].ToString(), strDate[4].ToString(), "", 0);
+							    fSDVideo.addTree(strDate[2], strDate[4], "", 0);
 						    }));
 				        }
 			        }
@@ -988,7 +988,7 @@ namespace Melvilix.weldeTo.DyPlayControl
                             String[] strDate = strDt.Split(new char[]{'/'});
                             this.Invoke(new EventHandler((sender1, e1) => 
 						    {
-							    fSDVideo.addTree(strDate[2].ToString(), strDate[4].ToString(), strDate[5].ToString(), iFileSize);
+							    fSDVideo.addTree(strDate[2], strDate[4], strDate[5], iFileSize);
 						    }));
 				        }
 			        }
@@ -1007,7 +1007,7 @@ namespace Melvilix.weldeTo.DyPlayControl
         {
             if (tcpClient != null && tcpClient.TcpConYN && bDVR)//检测是否已连接
             {
-                if (!dyVdvrList.ContainsKey(_strSim + "00".ToString()))
+                if (!dyVdvrList.ContainsKey(_strSim + "00"))
                 {
                     if (DyPlayList.Count > 0)
                     {
@@ -1015,7 +1015,7 @@ namespace Melvilix.weldeTo.DyPlayControl
                     }
                 }
 
-                if (!dyVdvrList.ContainsKey(_strSim + "02".ToString()))
+                if (!dyVdvrList.ContainsKey(_strSim + "02"))
                 {
                     if (DyPlayList.Count > 0)
                     {
@@ -1023,7 +1023,7 @@ namespace Melvilix.weldeTo.DyPlayControl
                     }
                 }
 
-                if (!dyVdvrList.ContainsKey(_strSim + "01".ToString()))
+                if (!dyVdvrList.ContainsKey(_strSim + "01"))
                 {
                     if (DyPlayList.Count > 0)
                     {
@@ -1031,7 +1031,7 @@ namespace Melvilix.weldeTo.DyPlayControl
                     }
                 }
 
-                if (!dyVdvrList.ContainsKey(_strSim + "03".ToString()))
+                if (!dyVdvrList.ContainsKey(_strSim + "03"))
                 {
                     if (DyPlayList.Count > 0)
                     {
@@ -1155,7 +1155,7 @@ namespace Melvilix.weldeTo.DyPlayControl
                 dyVdvr[iIndex].strLP = strLP;
                 dyVdvr[iIndex].strCameraName = strCameraName;
                 dyVdvr[iIndex].strSim = strSim;
-                dyVdvr[iIndex].iCameraNo = Convert.ToInt32(bNo);
+                dyVdvr[iIndex].iCameraNo = bNo;
 
                 //标题栏
                 dyVdvr[iIndex].ShowTitle();
@@ -1296,7 +1296,7 @@ namespace Melvilix.weldeTo.DyPlayControl
                                     {
                                         //音频数据
                                         byte[] bytSound = new byte[iDateLength - 19];
-                                        Int16 ic = Convert.ToInt16(bytGPS[16]);
+                                        Int16 ic = bytGPS[16];
                                         System.Buffer.BlockCopy(bytGPS, 17, bytSound, 0, iDateLength - 19);
 
                                         DyVdvrAPI.play(32, 1, ic, bytSound, iDateLength - 19, true, 7);

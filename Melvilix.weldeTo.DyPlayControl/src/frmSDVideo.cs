@@ -449,7 +449,7 @@ namespace Melvilix.weldeTo.DyPlayControl
                             {
                                 foreach (TreeNode tnsd in tn.Nodes)
                                 {
-                                    if (lvInfo.SelectedItems[0].Text.ToString() == tnsd.Text)
+                                    if (lvInfo.SelectedItems[0].Text == tnsd.Text)
                                     {
                                         lvInfo.Items.Clear();
                                         lvInfo.View = View.LargeIcon;
@@ -479,7 +479,7 @@ namespace Melvilix.weldeTo.DyPlayControl
                                     {
                                         // Opens the first directory with that name under any
                                         // terminal's SD nodes.
-                                        if (lvInfo.SelectedItems[0].Text.ToString() == tnsd.Text)
+                                        if (lvInfo.SelectedItems[0].Text == tnsd.Text)
                                         {
                                             lvInfo.Items.Clear();
                                             lvInfo.View = View.Details;
@@ -515,7 +515,7 @@ namespace Melvilix.weldeTo.DyPlayControl
                             // indexes 4 through 15 can be downloaded.
                             if (lvInfo.SelectedItems[0].Index > 3 && lvInfo.SelectedItems[0].Index < lvInfo.Items.Count - 4)
                             {
-                                string strTempPath = lvInfo.SelectedItems[0].SubItems[2].Text.ToString();
+                                string strTempPath = lvInfo.SelectedItems[0].SubItems[2].Text;
                                 byte[] data = System.Text.Encoding.ASCII.GetBytes(strTempPath);
                                 // Sent before ShowDialog because the dialog is modal and blocks
                                 // here until it is closed, for example through fDownPreClose.
@@ -579,8 +579,8 @@ namespace Melvilix.weldeTo.DyPlayControl
                     // File names must hold yyyyMMdd at characters 8–15 and HHmmss at 17–22; a name
                     // under 23 characters throws ArgumentOutOfRangeException and non-digits there
                     // throw FormatException, which ends the whole filter.
-                    DateTime time = DateTime.ParseExact(tnsdd.Text.Substring(8, 8).ToString()
-                                + tnsdd.Text.Substring(17, 6).ToString(), "yyyyMMddHHmmss", null);
+                    DateTime time = DateTime.ParseExact(tnsdd.Text.Substring(8, 8)
+                                + tnsdd.Text.Substring(17, 6), "yyyyMMddHHmmss", null);
                     // Both bounds are exclusive, so a file starting exactly at either picker value
                     // is left out; the pickers show only minutes, but Value also carries seconds.
                     if (time > dtpKsDate.Value && time < dtpJSDate.Value)

@@ -79,7 +79,7 @@ namespace Melvilix.weldeTo.DyPlayControl
             try
             {
                 ///升级文件路径
-                string strPath = txtFilePath.Text.ToString();
+                string strPath = txtFilePath.Text;
 
                 if (strPath != string.Empty)
                 {
@@ -349,7 +349,7 @@ namespace Melvilix.weldeTo.DyPlayControl
                 this.Invoke(new EventHandler((e, i) =>
                 {
                     ///升级文件路径
-                    strPath = txtFilePath.Text.ToString();
+                    strPath = txtFilePath.Text;
                 }));
                 if (strPath != string.Empty)
                 {
