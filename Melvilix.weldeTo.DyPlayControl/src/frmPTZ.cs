@@ -303,20 +303,19 @@ namespace Melvilix.weldeTo.DyPlayControl
                     bytSend[3] = 0x20;  
                     break;  
             }  
-            int i = 0;  
             // The checksum is the sum of bytes 1 to 5, leaving out the 0xff lead byte. The five
             // bytes total at most 1275, so an int holds the sum.
-            i = Convert.ToInt16(bytSend[1]) + Convert.ToInt16(bytSend[2]) + Convert.ToInt16(bytSend[3]) + Convert.ToInt16(bytSend[4]) + Convert.ToInt16(bytSend[5]);  
+            int iSum = bytSend[1] + bytSend[2] + bytSend[3] + bytSend[4] + bytSend[5];  
             // Convert.ToByte throws OverflowException above 255, so the sum is reduced first.
             // Example: channel 4, Up at step 8 gives 4 + 0x08 + 0xff = 267, and 267 % 256 = 11.
-            if (i > 255)  
+            if (iSum > 255)  
             {  
-                bytSend[6] = Convert.ToByte(i % 256);  
+                bytSend[6] = Convert.ToByte(iSum % 256);  
             }  
             else  
             {  
                 // Example: channel 2, Left at step 4 gives 2 + 0x04 + 0x24 = 42.
-                bytSend[6] = Convert.ToByte(i);  
+                bytSend[6] = Convert.ToByte(iSum);  
             }  
             byte[] bytPar = ByteBase.SnedByte(0x23, _strSim, bytSend);  
             if (sendData != null)  
@@ -337,19 +336,18 @@ namespace Melvilix.weldeTo.DyPlayControl
                 MessageBox.Show("请选择通道");  
                 return;  
             }  
-            int i = 0;  
             byte[] bytSend = new byte[7];  
             bytSend[0] = 0xff;  
             bytSend[1] = bytRdo;  
   
-            i = Convert.ToInt16(bytSend[1]) + Convert.ToInt16(bytSend[2]) + Convert.ToInt16(bytSend[3]) + Convert.ToInt16(bytSend[4]) + Convert.ToInt16(bytSend[5]);  
-            if (i > 255)  
+            int iSum = bytSend[1] + bytSend[2] + bytSend[3] + bytSend[4] + bytSend[5];  
+            if (iSum > 255)  
             {  
-                bytSend[6] = Convert.ToByte(i % 256);  
+                bytSend[6] = Convert.ToByte(iSum % 256);  
             }  
             else  
             {  
-                bytSend[6] = Convert.ToByte(i);  
+                bytSend[6] = Convert.ToByte(iSum);  
             }  
             byte[] bytPar = ByteBase.SnedByte(0x23, _strSim, bytSend);  
             if (sendData != null)  
@@ -371,19 +369,18 @@ namespace Melvilix.weldeTo.DyPlayControl
                 MessageBox.Show("请选择通道");  
                 return;  
             }  
-            int i = 0;  
             byte[] bytSend = new byte[7];  
             bytSend[0] = 0xff;  
             bytSend[1] = bytRdo;  
   
-            i = Convert.ToInt16(bytSend[1]) + Convert.ToInt16(bytSend[2]) + Convert.ToInt16(bytSend[3]) + Convert.ToInt16(bytSend[4]) + Convert.ToInt16(bytSend[5]);  
-            if (i > 255)  
+            int iSum = bytSend[1] + bytSend[2] + bytSend[3] + bytSend[4] + bytSend[5];  
+            if (iSum > 255)  
             {  
-                bytSend[6] = Convert.ToByte(i % 256);  
+                bytSend[6] = Convert.ToByte(iSum % 256);  
             }  
             else  
             {  
-                bytSend[6] = Convert.ToByte(i);  
+                bytSend[6] = Convert.ToByte(iSum);  
             }  
             byte[] bytPar = ByteBase.SnedByte(0x23, _strSim, bytSend);  
             if (sendData != null)  
@@ -478,15 +475,14 @@ namespace Melvilix.weldeTo.DyPlayControl
             bytSend[1] = bytNo;  
             bytSend[3] = bytCmd;  
             bytSend[5] = bytPresetID;  
-            int i = 0;  
-            i = Convert.ToInt16(bytSend[1]) + Convert.ToInt16(bytSend[2]) + Convert.ToInt16(bytSend[3]) + Convert.ToInt16(bytSend[4]) + Convert.ToInt16(bytSend[5]);  
-            if (i > 255)  
+            int iSum = bytSend[1] + bytSend[2] + bytSend[3] + bytSend[4] + bytSend[5];  
+            if (iSum > 255)  
             {  
-                bytSend[6] = Convert.ToByte(i % 256);  
+                bytSend[6] = Convert.ToByte(iSum % 256);  
             }  
             else  
             {  
-                bytSend[6] = Convert.ToByte(i);  
+                bytSend[6] = Convert.ToByte(iSum);  
             }  
             byte[] bytPar = ByteBase.SnedByte(0x23, _strSim, bytSend);  
             if (sendData != null)  
