@@ -33,7 +33,7 @@ namespace Melvilix.weldeTo.DyPlayControl
         /// Selected channel. 0 means none is chosen, and every sending handler then refuses to act;
         /// 1 to 4 is written as byte 1 of the frame.
         /// </summary>
-        private byte bytRdo;  
+        private byte bytChannel;  
         private System.Windows.Forms.GroupBox groupBox1;  
         private System.Windows.Forms.GroupBox groupBox2;  
         private System.Windows.Forms.GroupBox groupBox3;  
@@ -82,7 +82,7 @@ namespace Melvilix.weldeTo.DyPlayControl
             InitializeComponent();  
             // No radio button starts checked, so the user has to pick a channel before any command
             // is sent.
-            bytRdo = 0;  
+            bytChannel = 0;  
   
             // Set after InitializeComponent so it replaces the designer's title.
             this.Text = "云台控制";  
@@ -110,16 +110,16 @@ namespace Melvilix.weldeTo.DyPlayControl
             switch (rdo.Name)  
             {  
                 case "rdo1":  
-                    bytRdo = 1;  
+                    bytChannel = 1;  
                     break;  
                 case "rdo2":  
-                    bytRdo = 2;  
+                    bytChannel = 2;  
                     break;  
                 case "rdo3":  
-                    bytRdo = 3;  
+                    bytChannel = 3;  
                     break;  
                 case "rdo4":  
-                    bytRdo = 4;  
+                    bytChannel = 4;  
                     break;  
             }  
         }  
@@ -216,44 +216,44 @@ namespace Melvilix.weldeTo.DyPlayControl
   
         private void btnPTZ_MouseDown(object sender, System.Windows.Forms.MouseEventArgs e)  
         {  
-            if (bytRdo == 0)  
+            if (bytChannel == 0)  
             {  
                 MessageBox.Show("请选择通道");  
                 return;  
             }  
             // Kept if the slider value falls outside 0 to 8. With Maximum 8 and the default
             // Minimum of 0, the switch covers every position.
-            byte byt = 0x01;  
+            byte bytSpeed = 0x01;  
             //0~8共9档   
             switch (trbSpeed.Value)  
             {  
                 // Steps 1 to 7 rise by 9 each (9, 18, ... 63), and step 8 jumps to 0xff.
                 case 0:  
-                    byt = 0x01;  
+                    bytSpeed = 0x01;  
                     break;  
                 case 1:  
-                    byt = 0x09;  
+                    bytSpeed = 0x09;  
                     break;  
                 case 2:  
-                    byt = 0x12;  
+                    bytSpeed = 0x12;  
                     break;  
                 case 3:  
-                    byt = 0x1b;  
+                    bytSpeed = 0x1b;  
                     break;  
                 case 4:  
-                    byt = 0x24;  
+                    bytSpeed = 0x24;  
                     break;  
                 case 5:  
-                    byt = 0x2d;  
+                    bytSpeed = 0x2d;  
                     break;  
                 case 6:  
-                    byt = 0x36;  
+                    bytSpeed = 0x36;  
                     break;  
                 case 7:  
-                    byt = 0x3f;  
+                    bytSpeed = 0x3f;  
                     break;  
                 case 8:  
-                    byt = 0xff;  
+                    bytSpeed = 0xff;  
                     break;  
             }  
   
@@ -262,7 +262,7 @@ namespace Melvilix.weldeTo.DyPlayControl
             // Unset bytes stay zero.
             byte[] bytSend = new byte[7];  
             bytSend[0] = 0xff;  
-            bytSend[1] = bytRdo;  
+            bytSend[1] = bytChannel;  
             Button btn = (Button)sender;  
             // Matched on the button's Name. Only the pan and tilt buttons carry a speed, so the
             // slider has no effect on focus, iris or zoom.
@@ -270,19 +270,19 @@ namespace Melvilix.weldeTo.DyPlayControl
             {  
                 case "btnUp":  
                     bytSend[3] = 0x08;  
-                    bytSend[5] = byt;  
+                    bytSend[5] = bytSpeed;  
                     break;  
                 case "btnDown":  
                     bytSend[3] = 0x10;  
-                    bytSend[5] = byt;  
+                    bytSend[5] = bytSpeed;  
                     break;  
                 case "btnLeft":  
                     bytSend[3] = 0x04;  
-                    bytSend[4] = byt;  
+                    bytSend[4] = bytSpeed;  
                     break;  
                 case "btnRight":  
                     bytSend[3] = 0x02;  
-                    bytSend[4] = byt;  
+                    bytSend[4] = bytSpeed;  
                     break;  
                 case "btnFocalS":  
                     bytSend[3] = 0x80;  
@@ -317,10 +317,10 @@ namespace Melvilix.weldeTo.DyPlayControl
                 // Example: channel 2, Left at step 4 gives 2 + 0x04 + 0x24 = 42.
                 bytSend[6] = Convert.ToByte(iSum);  
             }  
-            byte[] bytPar = ByteBase.SnedByte(0x23, _strSim, bytSend);  
+            byte[] bytFrame = ByteBase.SnedByte(0x23, _strSim, bytSend);  
             if (sendData != null)  
             {  
-                sendData(bytPar);  
+                sendData(bytFrame);  
             }  
   
         }  
@@ -331,14 +331,14 @@ namespace Melvilix.weldeTo.DyPlayControl
         /// </summary>
         private void btnPTZ_MouseUp(object sender, System.Windows.Forms.MouseEventArgs e)  
         {  
-            if (bytRdo == 0)  
+            if (bytChannel == 0)  
             {  
                 MessageBox.Show("请选择通道");  
                 return;  
             }  
             byte[] bytSend = new byte[7];  
             bytSend[0] = 0xff;  
-            bytSend[1] = bytRdo;  
+            bytSend[1] = bytChannel;  
   
             int iSum = bytSend[1] + bytSend[2] + bytSend[3] + bytSend[4] + bytSend[5];  
             if (iSum > 255)  
@@ -349,10 +349,10 @@ namespace Melvilix.weldeTo.DyPlayControl
             {  
                 bytSend[6] = Convert.ToByte(iSum);  
             }  
-            byte[] bytPar = ByteBase.SnedByte(0x23, _strSim, bytSend);  
+            byte[] bytFrame = ByteBase.SnedByte(0x23, _strSim, bytSend);  
             if (sendData != null)  
             {  
-                sendData(bytPar);  
+                sendData(bytFrame);  
             }  
         }  
         /// <summary>  
@@ -364,14 +364,14 @@ namespace Melvilix.weldeTo.DyPlayControl
         {  
             // Builds the same all-zero command frame as MouseUp, so the checksum is again the
             // channel number.
-            if (bytRdo == 0)  
+            if (bytChannel == 0)  
             {  
                 MessageBox.Show("请选择通道");  
                 return;  
             }  
             byte[] bytSend = new byte[7];  
             bytSend[0] = 0xff;  
-            bytSend[1] = bytRdo;  
+            bytSend[1] = bytChannel;  
   
             int iSum = bytSend[1] + bytSend[2] + bytSend[3] + bytSend[4] + bytSend[5];  
             if (iSum > 255)  
@@ -382,10 +382,10 @@ namespace Melvilix.weldeTo.DyPlayControl
             {  
                 bytSend[6] = Convert.ToByte(iSum);  
             }  
-            byte[] bytPar = ByteBase.SnedByte(0x23, _strSim, bytSend);  
+            byte[] bytFrame = ByteBase.SnedByte(0x23, _strSim, bytSend);  
             if (sendData != null)  
             {  
-                sendData(bytPar);  
+                sendData(bytFrame);  
             }  
         }  
   
@@ -395,35 +395,35 @@ namespace Melvilix.weldeTo.DyPlayControl
         /// </summary>
         private void btnPresetCall_Click(object sender, EventArgs e)  
         {  
-            if (bytRdo == 0)  
+            if (bytChannel == 0)  
             {  
                 MessageBox.Show("请选择通道");  
                 return;  
             }  
             //调用  
-            this.PTZPreset(bytRdo, 0x07, Convert.ToByte(cboPreset.SelectedIndex + 1));  
+            this.PTZPreset(bytChannel, 0x07, Convert.ToByte(cboPreset.SelectedIndex + 1));  
         }  
   
         private void btnPresetSave_Click(object sender, EventArgs e)  
         {  
-            if (bytRdo == 0)  
+            if (bytChannel == 0)  
             {  
                 MessageBox.Show("请选择通道");  
                 return;  
             }  
             //设置  
-            this.PTZPreset(bytRdo, 0x03, Convert.ToByte(cboPreset.SelectedIndex + 1));  
+            this.PTZPreset(bytChannel, 0x03, Convert.ToByte(cboPreset.SelectedIndex + 1));  
         }  
   
         private void btnPresetClear_Click(object sender, EventArgs e)  
         {  
-            if (bytRdo == 0)  
+            if (bytChannel == 0)  
             {  
                 MessageBox.Show("请选择通道");  
                 return;  
             }  
             //清除  
-            this.PTZPreset(bytRdo, 0x05, Convert.ToByte(cboPreset.SelectedIndex + 1));  
+            this.PTZPreset(bytChannel, 0x05, Convert.ToByte(cboPreset.SelectedIndex + 1));  
         }  
   
         /// <summary>
@@ -432,47 +432,47 @@ namespace Melvilix.weldeTo.DyPlayControl
         /// </summary>
         private void btnCruiseStart_Click(object sender, EventArgs e)  
         {  
-            if (bytRdo == 0)  
+            if (bytChannel == 0)  
             {  
                 MessageBox.Show("请选择通道");  
                 return;  
             }  
             //巡航启动  
-            this.PTZPreset(bytRdo, 0x07, 0x62);  
+            this.PTZPreset(bytChannel, 0x07, 0x62);  
         }  
   
         private void btnCruiseStop_Click(object sender, EventArgs e)  
         {  
-            if (bytRdo == 0)  
+            if (bytChannel == 0)  
             {  
                 MessageBox.Show("请选择通道");  
                 return;  
             }  
             //巡航停止  
-            this.PTZPreset(bytRdo, 0x07, 0x60);  
+            this.PTZPreset(bytChannel, 0x07, 0x60);  
         }  
   
         private void btnScanningStart_Click(object sender, EventArgs e)  
         {  
-            if (bytRdo == 0)  
+            if (bytChannel == 0)  
             {  
                 MessageBox.Show("请选择通道");  
                 return;  
             }  
             //扫描启动  
-            this.PTZPreset(bytRdo, 0x07, 0x63);  
+            this.PTZPreset(bytChannel, 0x07, 0x63);  
         }  
   
         /// <summary>
         /// Writes the command into byte 3 and the id into byte 5, leaving bytes 2 and 4 zero. It
-        /// does not check bytNo; every caller checks the channel first. Example: channel 1, call
+        /// does not check bytChannel; every caller checks the channel first. Example: channel 1, call
         /// preset 5 gives checksum 1 + 7 + 5 = 13.
         /// </summary>
-        private void PTZPreset(byte bytNo, byte bytCmd, byte bytPresetID)  
+        private void PTZPreset(byte bytChannel, byte bytCmd, byte bytPresetID)  
         {  
             byte[] bytSend = new byte[7];  
             bytSend[0] = 0xff;  
-            bytSend[1] = bytNo;  
+            bytSend[1] = bytChannel;  
             bytSend[3] = bytCmd;  
             bytSend[5] = bytPresetID;  
             int iSum = bytSend[1] + bytSend[2] + bytSend[3] + bytSend[4] + bytSend[5];  
@@ -484,10 +484,10 @@ namespace Melvilix.weldeTo.DyPlayControl
             {  
                 bytSend[6] = Convert.ToByte(iSum);  
             }  
-            byte[] bytPar = ByteBase.SnedByte(0x23, _strSim, bytSend);  
+            byte[] bytFrame = ByteBase.SnedByte(0x23, _strSim, bytSend);  
             if (sendData != null)  
             {  
-                sendData(bytPar);  
+                sendData(bytFrame);  
             }  
         }  
   
