@@ -310,16 +310,16 @@ namespace Melvilix.weldeTo.DyPlayControl
             // when there is none or Nodes is null.
             if (Nodes != null)
             {
-                TreeNode FindNode = null;
+                TreeNode found = null;
                 foreach (TreeNode tn in Nodes)
                 {
                     if (tn.Text == strFindText)
                     {
-                        FindNode = tn;
-                        return FindNode;
+                        found = tn;
+                        return found;
                     }
                 }
-                return FindNode;
+                return found;
             }
             return null;
         }
@@ -339,7 +339,7 @@ namespace Melvilix.weldeTo.DyPlayControl
                             lvInfo.Items.Clear();
                             lvInfo.View = View.Details;
                             // Array sized to the child count so the rows go in with one AddRange.
-                            ListViewItem[] ltiArray = new ListViewItem[nodeClicked.Nodes.Count];
+                            ListViewItem[] lviArray = new ListViewItem[nodeClicked.Nodes.Count];
                             int j = 0;
                             foreach (TreeNode tn in nodeClicked.Nodes)
                             {
@@ -355,10 +355,10 @@ namespace Melvilix.weldeTo.DyPlayControl
                                 lvi.SubItems[0].Text = tn.Text;
                                 lvi.SubItems.Add(iSize.ToString());
                                 lvi.SubItems.Add(strFilePath);
-                                ltiArray[j] = lvi;
+                                lviArray[j] = lvi;
                                 j++;
                             }
-                            lvInfo.Items.AddRange(ltiArray);
+                            lvInfo.Items.AddRange(lviArray);
                             break;
                         case 0:
                         case 1:
@@ -473,32 +473,32 @@ namespace Melvilix.weldeTo.DyPlayControl
                         {
                             foreach (TreeNode tn in tvPath.Nodes)
                             {
-                                foreach (TreeNode tncar in tn.Nodes)
+                                foreach (TreeNode tnSD in tn.Nodes)
                                 {
-                                    foreach (TreeNode tnsd in tncar.Nodes)
+                                    foreach (TreeNode tnDir in tnSD.Nodes)
                                     {
                                         // Opens the first directory with that name under any
                                         // terminal's SD nodes.
-                                        if (lvInfo.SelectedItems[0].Text == tnsd.Text)
+                                        if (lvInfo.SelectedItems[0].Text == tnDir.Text)
                                         {
                                             lvInfo.Items.Clear();
                                             lvInfo.View = View.Details;
-                                            ListViewItem[] ltiArray = new ListViewItem[tnsd.Nodes.Count];
+                                            ListViewItem[] lviArray = new ListViewItem[tnDir.Nodes.Count];
                                             int j = 0;
-                                            foreach (TreeNode tnsdd in tnsd.Nodes)
+                                            foreach (TreeNode tnFile in tnDir.Nodes)
                                             {
-                                                string strFilePath = "/mnt/" + tncar.Text + "/vdvr/" + tnsd.Text + "/" + tnsdd.Text;
-                                                int iSize = (int)tnsdd.Tag / 1024;
+                                                string strFilePath = "/mnt/" + tnSD.Text + "/vdvr/" + tnDir.Text + "/" + tnFile.Text;
+                                                int iSize = (int)tnFile.Tag / 1024;
                                                 ListViewItem lvi = new ListViewItem();
                                                 lvi.ImageIndex = 1;
-                                                lvi.Tag = tnsdd.Tag;
-                                                lvi.SubItems[0].Text = tnsdd.Text;
+                                                lvi.Tag = tnFile.Tag;
+                                                lvi.SubItems[0].Text = tnFile.Text;
                                                 lvi.SubItems.Add(iSize.ToString());
                                                 lvi.SubItems.Add(strFilePath);
-                                                ltiArray[j] = lvi;
+                                                lviArray[j] = lvi;
                                                 j++;
                                             }
-                                            lvInfo.Items.AddRange(ltiArray);
+                                            lvInfo.Items.AddRange(lviArray);
                                             return;
                                         }
                                     }
@@ -574,23 +574,23 @@ namespace Melvilix.weldeTo.DyPlayControl
             {
                 lvInfo.Items.Clear();
                 lvInfo.View = View.Details;
-                foreach (TreeNode tnsdd in tvPath.SelectedNode.Nodes)
+                foreach (TreeNode tnFile in tvPath.SelectedNode.Nodes)
                 {
                     // File names must hold yyyyMMdd at characters 8–15 and HHmmss at 17–22; a name
                     // under 23 characters throws ArgumentOutOfRangeException and non-digits there
                     // throw FormatException, which ends the whole filter.
-                    DateTime time = DateTime.ParseExact(tnsdd.Text.Substring(8, 8)
-                                + tnsdd.Text.Substring(17, 6), "yyyyMMddHHmmss", null);
+                    DateTime time = DateTime.ParseExact(tnFile.Text.Substring(8, 8)
+                                + tnFile.Text.Substring(17, 6), "yyyyMMddHHmmss", null);
                     // Both bounds are exclusive, so a file starting exactly at either picker value
                     // is left out; the pickers show only minutes, but Value also carries seconds.
                     if (time > dtpKsDate.Value && time < dtpJSDate.Value)
                     {
-                        string strFilePath = "/mnt/" + tvPath.SelectedNode.Parent.Text + "/vdvr/" + tvPath.SelectedNode.Text + "/" + tnsdd.Text;
-                        int iSize = (int)tnsdd.Tag / 1024;
+                        string strFilePath = "/mnt/" + tvPath.SelectedNode.Parent.Text + "/vdvr/" + tvPath.SelectedNode.Text + "/" + tnFile.Text;
+                        int iSize = (int)tnFile.Tag / 1024;
                         ListViewItem lvi = new ListViewItem();
                         lvi.ImageIndex = 1;
-                        lvi.Tag = tnsdd.Tag;
-                        lvi.SubItems[0].Text = tnsdd.Text;
+                        lvi.Tag = tnFile.Tag;
+                        lvi.SubItems[0].Text = tnFile.Text;
                         lvi.SubItems.Add(iSize.ToString());
                         lvi.SubItems.Add(strFilePath);
                         lvInfo.Items.Add(lvi);
