@@ -38,7 +38,7 @@ namespace Melvilix.weldeTo.DyPlayControl
         /// 创建音频捕捉设备
         /// </summary>
         /// <returns></returns>
-        private bool CreateCaputerDevice()
+        private bool CreateCaptureDevice()
         {
             // 创建第一个可用的声音捕捉设备
             CaptureDevicesCollection captureDevices = new CaptureDevicesCollection();
@@ -108,7 +108,7 @@ namespace Melvilix.weldeTo.DyPlayControl
         private void RecoData()
         {
             // 如果关闭就结束线程
-            while (bClose)
+            while (bRecording)
             {
                 try
                 {
@@ -194,7 +194,7 @@ namespace Melvilix.weldeTo.DyPlayControl
         private Thread notifythread;                                                    // 线程
         private WaveFormat mWavFormat;                                                  // 录制声音格式
         private byte[] _bytBuffer;                                                      // 录制声音的缓存
-        private bool bClose;                                                            // 录制状态
+        private bool bRecording;                                                            // 录制状态
 
         /// <summary>
         /// 录制时的声音文件保存路径
@@ -234,9 +234,9 @@ namespace Melvilix.weldeTo.DyPlayControl
             iBufferSize = 0;
             // The flag must be true before CreateNotification starts the thread, or the loop in
             // RecoData exits at once.
-            bClose = true;
+            bRecording = true;
             // 初始化音频捕获设备 创建捕获声音的设备
-            if (!CreateCaputerDevice())
+            if (!CreateCaptureDevice())
             {
                 // The user has already been told there is no device, and throwing stops StartRec
                 // before any buffer is made.
@@ -256,7 +256,7 @@ namespace Melvilix.weldeTo.DyPlayControl
         {
             // Cleared before the event is set, so the woken thread leaves its loop instead of
             // waiting again.
-            bClose = false;
+            bRecording = false;
             capturebuffer.Stop();                 //终止缓冲区的采集
 
             if (notifyevent != null)              //判断是否有对象
@@ -264,7 +264,7 @@ namespace Melvilix.weldeTo.DyPlayControl
                 notifyevent.Set();                //通知
                 notifyevent.Close();              //关闭
             }
-            notifythread.Join();                  //等线程读完并退出循环 (bClose 已清, 事件已通知)
+            notifythread.Join();                  //等线程读完并退出循环 (bRecording 已清, 事件已通知)
             notifythread = null;
 
             RecordCapturedData();         //获取录制的数据信息
