@@ -114,7 +114,7 @@ namespace Melvilix.weldeTo.DyPlayControl
                 {
                     // Blocks with no timeout, so only a notification position or the Set in
                     // StopRec wakes the thread.
-                    notifyevent.WaitOne(-1, true);
+                    notifyevent.WaitOne(Timeout.Infinite, true);
                     RecordCapturedData();
                 }
                 catch
@@ -166,12 +166,11 @@ namespace Melvilix.weldeTo.DyPlayControl
                     // 获取Buffer的长度
                     int destinationIndex = _bytBuffer.Length;
                     // 声明一个应该现有的临时变量保存现有声音的所有数据
-                    byte[] bTemp = new byte[destinationIndex + CaptureData.Length];
+                    byte[] bytTemp = new byte[destinationIndex + CaptureData.Length];
                     // 复制源数组中一系列字节从指定的第一个源索引内容到目标数组目标索引
-                    System.Buffer.BlockCopy(_bytBuffer, 0, bTemp, 0, destinationIndex);
-                    System.Buffer.BlockCopy(CaptureData, 0, bTemp, destinationIndex, CaptureData.Length);
-                    _bytBuffer = null;
-                    _bytBuffer = bTemp;
+                    System.Buffer.BlockCopy(_bytBuffer, 0, bytTemp, 0, destinationIndex);
+                    System.Buffer.BlockCopy(CaptureData, 0, bytTemp, destinationIndex, CaptureData.Length);
+                    _bytBuffer = bytTemp;
                 }
                 // 移动偏移量
                 iBufferOffset += CaptureData.Length;
