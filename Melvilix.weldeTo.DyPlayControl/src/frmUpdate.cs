@@ -379,14 +379,14 @@ namespace Melvilix.weldeTo.DyPlayControl
                                     byte[] bytUpgrade = new byte[iValue];
                                     fileReader.Read(bytUpgrade, 0, iValue);
                                     ///发送数据
-                                    SendByte(strSim, iFileTotalLength, iValue, iTotalPack, i, bytUpgrade);
+                                    StorePacket(strSim, iFileTotalLength, iValue, iTotalPack, i, bytUpgrade);
                                 }
                                 else
                                 {
                                     byte[] bytUpgrade = new byte[iPackLength];
                                     fileReader.Read(bytUpgrade, 0, iPackLength);
                                     ///发送数据
-                                    SendByte(strSim, iFileTotalLength, iPackLength, iTotalPack, i, bytUpgrade);
+                                    StorePacket(strSim, iFileTotalLength, iPackLength, iTotalPack, i, bytUpgrade);
                                 }
                                 this.Invoke(new MethodInvoker(() =>
                                 {
@@ -425,10 +425,9 @@ namespace Melvilix.weldeTo.DyPlayControl
             }
         }
         /// <summary>
-        /// 整数类型转换为字节类型
+        /// 生成第 iPack 包升级数据的 144 命令帧，存入 UpdataByte
         /// </summary>
-        /// <returns></returns>
-        private void SendByte(string strSim, long iByteLength, int iLeng, int iTotalPack, int iPack, byte[] bytData)
+        private void StorePacket(string strSim, long iByteLength, int iLeng, int iTotalPack, int iPack, byte[] bytData)
         {
             ///升级文件大小
             byte[] bytByteLength = BitConverter.GetBytes(iByteLength);
