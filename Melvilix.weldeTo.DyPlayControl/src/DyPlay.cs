@@ -1247,7 +1247,7 @@ namespace Melvilix.weldeTo.DyPlayControl
                     bPlaySound = true;
 
                     //使用线程池
-                    ThreadPool.QueueUserWorkItem(new WaitCallback(PlaySoundoQueue));
+                    ThreadPool.QueueUserWorkItem(new WaitCallback(PlaySoundQueue));
                 }
             }
             else
@@ -1259,8 +1259,8 @@ namespace Melvilix.weldeTo.DyPlayControl
         /// <summary>
         /// 实时音频播放线程池，播放实时音频请求
         /// </summary>
-        /// <param name="sender">对象</param>
-        private void PlaySoundoQueue(Object sender)
+        /// <param name="state">对象</param>
+        private void PlaySoundQueue(Object state)
         {
             while (bPlaySound)
             {
@@ -1271,35 +1271,35 @@ namespace Melvilix.weldeTo.DyPlayControl
 
                     while (revSoundQueue.Count > 0)
                     {
-                        byte[] bytGPS;
+                        byte[] bytFrame;
                         lock (revSoundQueue)
                         {
-                            bytGPS = revSoundQueue.Dequeue();
+                            bytFrame = revSoundQueue.Dequeue();
                         }
 
-                        if (bytGPS != null)
+                        if (bytFrame != null)
                         {
-                            int iDateLength = bytGPS.Length;
+                            int iFrameLength = bytFrame.Length;
 
-                            switch (bytGPS[2])
+                            switch (bytFrame[2])
                             {
                                 case 0x05:
                                     {
                                         //音频数据
-                                        byte[] bytSound = new byte[iDateLength - 18];
-                                        System.Buffer.BlockCopy(bytGPS, 16, bytSound, 0, iDateLength - 18);
+                                        byte[] bytSound = new byte[iFrameLength - 18];
+                                        System.Buffer.BlockCopy(bytFrame, 16, bytSound, 0, iFrameLength - 18);
 
-                                        DyVdvrAPI.play(32, 1, 1, bytSound, iDateLength - 18, true, 7);
+                                        DyVdvrAPI.play(32, 1, 1, bytSound, iFrameLength - 18, true, 7);
                                     }
                                     break;
                                 case 0x56:
                                     {
                                         //音频数据
-                                        byte[] bytSound = new byte[iDateLength - 19];
-                                        Int16 ic = bytGPS[16];
-                                        System.Buffer.BlockCopy(bytGPS, 17, bytSound, 0, iDateLength - 19);
+                                        byte[] bytSound = new byte[iFrameLength - 19];
+                                        Int16 ic = bytFrame[16];
+                                        System.Buffer.BlockCopy(bytFrame, 17, bytSound, 0, iFrameLength - 19);
 
-                                        DyVdvrAPI.play(32, 1, ic, bytSound, iDateLength - 19, true, 7);
+                                        DyVdvrAPI.play(32, 1, ic, bytSound, iFrameLength - 19, true, 7);
                                     }
                                     break;
                             }
