@@ -828,8 +828,8 @@ namespace Melvilix.weldeTo.DyPlayControl
 		        case 0x76:
 			        if (strImeiTemp == _strSim)
 			        {
-				        byte[] bytMes = new byte[(iLength - 18)];
-				        System.Buffer.BlockCopy(bytData, 16, bytMes, 0, iLength - 18);
+				        byte[] bytMes = new byte[(iLength - ByteBase.FrameOverhead)];
+				        System.Buffer.BlockCopy(bytData, 16, bytMes, 0, iLength - ByteBase.FrameOverhead);
 				        String strSVersion = System.Text.Encoding.ASCII.GetString(bytMes).Replace("\0", string.Empty);
 				        if (fUpdate != null)
 				        {
@@ -1286,10 +1286,10 @@ namespace Melvilix.weldeTo.DyPlayControl
                                 case 0x05:
                                     {
                                         //音频数据
-                                        byte[] bytSound = new byte[iFrameLength - 18];
-                                        System.Buffer.BlockCopy(bytFrame, 16, bytSound, 0, iFrameLength - 18);
+                                        byte[] bytSound = new byte[iFrameLength - ByteBase.FrameOverhead];
+                                        System.Buffer.BlockCopy(bytFrame, 16, bytSound, 0, iFrameLength - ByteBase.FrameOverhead);
 
-                                        DyVdvrAPI.play(32, 1, 1, bytSound, iFrameLength - 18, true, 7);
+                                        DyVdvrAPI.play(32, 1, 1, bytSound, iFrameLength - ByteBase.FrameOverhead, true, 7);
                                     }
                                     break;
                                 case 0x56:
