@@ -875,17 +875,17 @@ namespace Melvilix.weldeTo.DyPlayControl
 		        case 0x97:
 			        if (strImeiTemp == _strSim)
 			        {
-				        byte[] bytD = new byte[4];
-						bytD[0] = bytData[16];
-						bytD[1] = bytData[17];
-						bytD[2] = bytData[18];
-						Int32 iCurPage = BitConverter.ToInt32(bytD, 0);
+				        byte[] bytPageCount = new byte[4];
+						bytPageCount[0] = bytData[16];
+						bytPageCount[1] = bytData[17];
+						bytPageCount[2] = bytData[18];
+						Int32 iPageCount = BitConverter.ToInt32(bytPageCount, 0);
 
-						byte[] bytZ = new byte[4];
-						bytZ[0] = bytData[19];
-						bytZ[1] = bytData[20];
-						bytZ[2] = bytData[21];
-						Int32 iZongPage = BitConverter.ToInt32(bytZ, 0);
+						byte[] bytPageIndex = new byte[4];
+						bytPageIndex[0] = bytData[19];
+						bytPageIndex[1] = bytData[20];
+						bytPageIndex[2] = bytData[21];
+						Int32 iPageIndex = BitConverter.ToInt32(bytPageIndex, 0);
 
 						byte[] bytJ = new byte[4];
 						bytJ[0] = bytData[3];
@@ -913,7 +913,7 @@ namespace Melvilix.weldeTo.DyPlayControl
 						{
                             Directory.CreateDirectory(_strSDPath);
 						}
-						FileStream f = new FileStream(strPath, iZongPage == 0 ? System.IO.FileMode.Create : System.IO.FileMode.Append, System.IO.FileAccess.Write);
+						FileStream f = new FileStream(strPath, iPageIndex == 0 ? System.IO.FileMode.Create : System.IO.FileMode.Append, System.IO.FileAccess.Write);
 						byte[] bytX = new byte[i2jzLength - 20 - iNameLength];
 						System.Buffer.BlockCopy(bytData, 23 + iNameLength, bytX, 0, i2jzLength - 20 - iNameLength);
 						//重新设定数据在文件流中的位置
@@ -924,9 +924,9 @@ namespace Melvilix.weldeTo.DyPlayControl
 						f.Close();
                         if (fSDVideo != null)
                         {
-                            fSDVideo.fDownPreMax(iCurPage);
+                            fSDVideo.fDownPreMax(iPageCount);
 
-                            if (iCurPage == iZongPage + 1)
+                            if (iPageCount == iPageIndex + 1)
                             {
                                 MessageBox.Show("下载完成");
                                 MethodInvoker method = null;
@@ -939,7 +939,7 @@ namespace Melvilix.weldeTo.DyPlayControl
                                 }
                                 this.Invoke(method);
                             }
-                            fSDVideo.fDownPreValue(iZongPage);
+                            fSDVideo.fDownPreValue(iPageIndex);
                         }
 			        }
 			        break;
