@@ -890,7 +890,7 @@ namespace Melvilix.weldeTo.DyPlayControl
 						byte[] bytJ = new byte[4];
 						bytJ[0] = bytData[3];
 						bytJ[1] = bytData[4];
-                        Int32 i2jzLength = BitConverter.ToInt32(bytJ, 0);
+                        Int32 iLengthField = BitConverter.ToInt32(bytJ, 0);
 
                         byte[] bytL = new byte[4];
                         bytL[0] = bytData[22];
@@ -914,12 +914,12 @@ namespace Melvilix.weldeTo.DyPlayControl
                             Directory.CreateDirectory(_strSDPath);
 						}
 						FileStream f = new FileStream(strPath, iPageIndex == 0 ? System.IO.FileMode.Create : System.IO.FileMode.Append, System.IO.FileAccess.Write);
-						byte[] bytX = new byte[i2jzLength - 20 - iNameLength];
-						System.Buffer.BlockCopy(bytData, 23 + iNameLength, bytX, 0, i2jzLength - 20 - iNameLength);
+						byte[] bytFileData = new byte[iLengthField - 20 - iNameLength];
+						System.Buffer.BlockCopy(bytData, 23 + iNameLength, bytFileData, 0, iLengthField - 20 - iNameLength);
 						//重新设定数据在文件流中的位置
 						f.Seek(0, SeekOrigin.End);
 						//把数据写入文件流(写入到文件末尾)
-						f.Write(bytX, 0, i2jzLength - 20 - iNameLength);
+						f.Write(bytFileData, 0, iLengthField - 20 - iNameLength);
 						//释放文件流
 						f.Close();
                         if (fSDVideo != null)
@@ -951,19 +951,19 @@ namespace Melvilix.weldeTo.DyPlayControl
 					        byte[] bytJ = new byte[4];
 							bytJ[0] = bytData[3];
 							bytJ[1] = bytData[4];
-							int iN = BitConverter.ToInt32(bytJ, 0) - 13;
-					        byte[] bytN = new byte[iN];
-					        for (int j = 0; j < iN; j++)
+							int iNameLength = BitConverter.ToInt32(bytJ, 0) - 13;
+					        byte[] bytName = new byte[iNameLength];
+					        for (int j = 0; j < iNameLength; j++)
 					        {
-						        bytN[j] = bytData[(j + 16)];
+						        bytName[j] = bytData[(j + 16)];
 					        }
 					        //文件名
-					        String strDt = System.Text.Encoding.ASCII.GetString(bytN);
-                            String[] strDate = strDt.Split(new char[]{'/'});
+					        String strName = System.Text.Encoding.ASCII.GetString(bytName);
+                            String[] strNames = strName.Split(new char[]{'/'});
 
                             this.Invoke(new EventHandler((sender1, e1) => 
 						    {
-							    fSDVideo.addTree(strDate[2], strDate[4], "", 0);
+							    fSDVideo.addTree(strNames[2], strNames[4], "", 0);
 						    }));
 				        }
 			        }
@@ -976,19 +976,19 @@ namespace Melvilix.weldeTo.DyPlayControl
 					        byte[] bytJ = new byte[4];
 							bytJ[0] = bytData[3];
 							bytJ[1] = bytData[4];
-							int i2jzLength = BitConverter.ToInt32(bytJ, 0) - 17;
+							int iNameLength = BitConverter.ToInt32(bytJ, 0) - 17;
 					        int iFileSize = BitConverter.ToInt32(new byte[] { bytData[16], bytData[17], bytData[18], bytData[19] }, 0);
-					        byte[] bytN = new byte[i2jzLength];
-					        for (int j = 0; j < i2jzLength; j++)
+					        byte[] bytName = new byte[iNameLength];
+					        for (int j = 0; j < iNameLength; j++)
 					        {
-						        bytN[j] = bytData[(j + 20)];
+						        bytName[j] = bytData[(j + 20)];
 					        }
 					        //文件名
-					        String strDt = System.Text.Encoding.ASCII.GetString(bytN);
-                            String[] strDate = strDt.Split(new char[]{'/'});
+					        String strName = System.Text.Encoding.ASCII.GetString(bytName);
+                            String[] strNames = strName.Split(new char[]{'/'});
                             this.Invoke(new EventHandler((sender1, e1) => 
 						    {
-							    fSDVideo.addTree(strDate[2], strDate[4], strDate[5], iFileSize);
+							    fSDVideo.addTree(strNames[2], strNames[4], strNames[5], iFileSize);
 						    }));
 				        }
 			        }
