@@ -1344,91 +1344,90 @@ namespace Melvilix.weldeTo.DyPlayControl
         /// <param name="bJx">是否驾培终端图片</param>
         private byte[] Picture(String strSim, byte[] ReceiveData, Dictionary<string, Dictionary<int, byte[]>> PictureList, Boolean bJx)
         {
-            byte[] bytImage = new byte[4];
-            bytImage[0] = ReceiveData[17];
-            bytImage[1] = ReceiveData[18];
-            int i2jzTotalPackageIndex = BitConverter.ToInt32(bytImage, 0);
+            byte[] bytPackageCount = new byte[4];
+            bytPackageCount[0] = ReceiveData[17];
+            bytPackageCount[1] = ReceiveData[18];
+            int iPackageCount = BitConverter.ToInt32(bytPackageCount, 0);
 
-            byte[] bytImageCurrentPacketIndex = new byte[4];
-            bytImageCurrentPacketIndex[0] = ReceiveData[19];
-            bytImageCurrentPacketIndex[1] = ReceiveData[20];
-            int i2jzCurrentPackageIndex = BitConverter.ToInt32(bytImageCurrentPacketIndex, 0);
+            byte[] bytPackageIndex = new byte[4];
+            bytPackageIndex[0] = ReceiveData[19];
+            bytPackageIndex[1] = ReceiveData[20];
+            int iPackageIndex = BitConverter.ToInt32(bytPackageIndex, 0);
 
             byte[] bytLength = new byte[4];
             bytLength[0] = ReceiveData[3];
             bytLength[1] = ReceiveData[4];
-            int iDateLength = BitConverter.ToInt32(bytLength, 0);
+            int iLengthField = BitConverter.ToInt32(bytLength, 0);
 
             //图片数据
-            int iImage = iDateLength - 18;
+            int iImage = iLengthField - 18;
             if (bJx == true)
             {
-                iImage = iDateLength - 58;
+                iImage = iLengthField - 58;
             }
-            byte[] bytImage2jz = new byte[iImage];
-            System.Buffer.BlockCopy(ReceiveData, 21, bytImage2jz, 0, iImage);
+            byte[] bytImagePart = new byte[iImage];
+            System.Buffer.BlockCopy(ReceiveData, 21, bytImagePart, 0, iImage);
 
             //图片缓存键
-            string strTime = strSim + ReceiveData[16].ToString("X2");
-            byte[] bytarray = null;
+            string strCacheKey = strSim + ReceiveData[16].ToString("X2");
+            byte[] bytPicture = null;
 
-            if (i2jzCurrentPackageIndex == 0)
+            if (iPackageIndex == 0)
             {
-                var pictureZJZ = new Dictionary<int, byte[]>();
-                pictureZJZ.Add(i2jzCurrentPackageIndex, bytImage2jz);
-                PictureList.Remove(strTime);
-                if (i2jzTotalPackageIndex == 1)
+                var pictureParts = new Dictionary<int, byte[]>();
+                pictureParts.Add(iPackageIndex, bytImagePart);
+                PictureList.Remove(strCacheKey);
+                if (iPackageCount == 1)
                 {
-                    bytarray = bytImage2jz;//只有一包: 即是整张图片
+                    bytPicture = bytImagePart;//只有一包: 即是整张图片
                 }
                 else
                 {
-                    PictureList.Add(strTime, pictureZJZ);
+                    PictureList.Add(strCacheKey, pictureParts);
                 }
             }
             else
             {
-                if (PictureList.TryGetValue(strTime, out var pictureDictionary))
+                if (PictureList.TryGetValue(strCacheKey, out var pictureDictionary))
                 {
-                    if (pictureDictionary.ContainsKey(i2jzCurrentPackageIndex))
+                    if (pictureDictionary.ContainsKey(iPackageIndex))
                     {
-                        pictureDictionary[i2jzCurrentPackageIndex] = bytImage2jz;
+                        pictureDictionary[iPackageIndex] = bytImagePart;
                     }
                     else
                     {
-                        pictureDictionary.Add(i2jzCurrentPackageIndex, bytImage2jz);
+                        pictureDictionary.Add(iPackageIndex, bytImagePart);
                     }
 
-                    PictureList[strTime] = pictureDictionary;
-                    if (i2jzTotalPackageIndex == i2jzCurrentPackageIndex + 1)
+                    PictureList[strCacheKey] = pictureDictionary;
+                    if (iPackageCount == iPackageIndex + 1)
                     {
                         for (var i = 0; i < pictureDictionary.Count; i++)
                         {
-                            if (pictureDictionary.TryGetValue(i, out var mageZJZ))
+                            if (pictureDictionary.TryGetValue(i, out var imagePart))
                             {
-                                if (bytarray == null)
+                                if (bytPicture == null)
                                 {
-                                    bytarray = mageZJZ;
+                                    bytPicture = imagePart;
                                 }
                                 else
                                 {
-                                    var betyLength1 = bytarray.Length;
-                                    var betyLength2 = mageZJZ.Length;
-                                    var bty = new byte[betyLength1 + betyLength2];
-                                    System.Buffer.BlockCopy(bytarray, 0, bty, 0, betyLength1);
-                                    System.Buffer.BlockCopy(mageZJZ, 0, bty, betyLength1, betyLength2);
-                                    bytarray = bty;
-                                    bty = null;
+                                    var joinedLength = bytPicture.Length;
+                                    var partLength = imagePart.Length;
+                                    var bytJoined = new byte[joinedLength + partLength];
+                                    System.Buffer.BlockCopy(bytPicture, 0, bytJoined, 0, joinedLength);
+                                    System.Buffer.BlockCopy(imagePart, 0, bytJoined, joinedLength, partLength);
+                                    bytPicture = bytJoined;
                                 }
                             }
                         }
 
-                        PictureList.Remove(strTime);
+                        PictureList.Remove(strCacheKey);
                     }
                 }
             }
 
-            return bytarray;
+            return bytPicture;
         }
 
         /// <summary>
