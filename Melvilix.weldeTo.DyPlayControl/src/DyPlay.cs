@@ -530,10 +530,7 @@ namespace Melvilix.weldeTo.DyPlayControl
 	        try
             {
 		        this.bDVR = false;
-		        MethodInvoker method = null;
-	            if (method == null)
-	            {
-                    method = new MethodInvoker(() =>
+		        MethodInvoker method = new MethodInvoker(() =>
                     {
                         if (fCapture != null)
                         {
@@ -571,7 +568,6 @@ namespace Melvilix.weldeTo.DyPlayControl
                             }
                         }
                     });
-	            }
 	            this.Invoke(method);
             }
 	        catch
@@ -587,10 +583,7 @@ namespace Melvilix.weldeTo.DyPlayControl
             try
             {
 		        this.bDVR = false;
-		        MethodInvoker method = null;
-	            if (method == null)
-	            {
-                    method = new MethodInvoker(() =>
+		        MethodInvoker method = new MethodInvoker(() =>
                     {
                         if (fCapture != null)
                         {
@@ -628,7 +621,6 @@ namespace Melvilix.weldeTo.DyPlayControl
                             }
                         }
                     });
-	            }
 
 	            this.Invoke(method);
             }
@@ -657,10 +649,7 @@ namespace Melvilix.weldeTo.DyPlayControl
 			        if (strImeiTemp == _strSim)
 			        {
 				        bDVR = false;
-				        MethodInvoker method = null;
-	                    if (method == null)
-	                    {
-                            method = new MethodInvoker(() =>
+				        MethodInvoker method = new MethodInvoker(() =>
                             {
                                 if (fCapture != null)
                                 {
@@ -699,7 +688,6 @@ namespace Melvilix.weldeTo.DyPlayControl
                                 }
                                 MessageBox.Show("设备已下线");
                             });
-	                    }
 	                    this.Invoke(method);
 			        }
 			        break;
@@ -929,14 +917,10 @@ namespace Melvilix.weldeTo.DyPlayControl
                             if (iPageCount == iPageIndex + 1)
                             {
                                 MessageBox.Show("下载完成");
-                                MethodInvoker method = null;
-                                if (method == null)
-                                {
-                                    method = new MethodInvoker(() =>
+                                MethodInvoker method = new MethodInvoker(() =>
                                     {
                                         fSDVideo.fDownPreClose();
                                     });
-                                }
                                 this.Invoke(method);
                             }
                             fSDVideo.fDownPreValue(iPageIndex);
@@ -1571,7 +1555,6 @@ namespace Melvilix.weldeTo.DyPlayControl
             String strLP = dyVdvr[iSelectPlay].strLP;
             String strSim = dyVdvr[iSelectPlay].strSim;
             int iIndex = dyVdvr[iSelectPlay].iCameraNo;
-            String strCamera = dyVdvr[iSelectPlay].strCameraName;
 
             if ((strLP != string.Empty))
             {
