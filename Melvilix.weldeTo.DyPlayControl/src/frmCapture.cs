@@ -45,27 +45,27 @@ namespace Melvilix.weldeTo.DyPlayControl
                     System.Windows.Forms.MessageBox.Show("请选择间隔时间");
                     return;
                 }
-                string strDefine = "0000";
+                string strCameraMask = "0000";
                 if (chk4.Checked)
-                    strDefine = strDefine + "1";
+                    strCameraMask = strCameraMask + "1";
                 else
-                    strDefine = strDefine + "0";
+                    strCameraMask = strCameraMask + "0";
                 if (chk3.Checked)
-                    strDefine = strDefine + "1";
+                    strCameraMask = strCameraMask + "1";
                 else
-                    strDefine = strDefine + "0";
+                    strCameraMask = strCameraMask + "0";
                 if (chk2.Checked)
-                    strDefine = strDefine + "1";
+                    strCameraMask = strCameraMask + "1";
                 else
-                    strDefine = strDefine + "0";
+                    strCameraMask = strCameraMask + "0";
                 if (chk1.Checked)
-                    strDefine = strDefine + "1";
+                    strCameraMask = strCameraMask + "1";
                 else
-                    strDefine = strDefine + "0";
+                    strCameraMask = strCameraMask + "0";
                 // Mask is "0000" then cameras 4,3,2,1, so camera 1 is the lowest bit: cameras 1
                 // and 3 give "00000101" = 5. On little-endian machines, [0] of GetBytes is the low
                 // byte, so the interval (5 to 100) fits as is.
-                byte[] bytSend = MySocket.ByteBase.SnedByte(0x10, _strSim, new byte[] { System.BitConverter.GetBytes(Convert.ToInt32(strDefine, 2))[0], System.BitConverter.GetBytes(Convert.ToInt32(cboTime.Text))[0] });
+                byte[] bytSend = MySocket.ByteBase.SnedByte(0x10, _strSim, new byte[] { System.BitConverter.GetBytes(Convert.ToInt32(strCameraMask, 2))[0], System.BitConverter.GetBytes(Convert.ToInt32(cboTime.Text))[0] });
                 if (sendData != null)
                     sendData(bytSend);
                 // Marks that timed capture was requested so closing the form sends the 0x15
