@@ -193,7 +193,7 @@ namespace Melvilix.weldeTo.DyPlayControl
         private Thread notifythread;                                                    // 线程
         private WaveFormat mWavFormat;                                                  // 录制声音格式
         private byte[] _bytBuffer;                                                      // 录制声音的缓存
-        private bool bRecording;                                                            // 录制状态
+        private bool bRecording;                                                        // 录制状态
 
         /// <summary>
         /// 录制时的声音文件保存路径
