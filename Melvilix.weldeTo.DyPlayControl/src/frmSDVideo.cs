@@ -447,18 +447,18 @@ namespace Melvilix.weldeTo.DyPlayControl
                             // with that name.
                             foreach (TreeNode tn in tvPath.Nodes)
                             {
-                                foreach (TreeNode tnsd in tn.Nodes)
+                                foreach (TreeNode tnSD in tn.Nodes)
                                 {
-                                    if (lvInfo.SelectedItems[0].Text == tnsd.Text)
+                                    if (lvInfo.SelectedItems[0].Text == tnSD.Text)
                                     {
                                         lvInfo.Items.Clear();
                                         lvInfo.View = View.LargeIcon;
-                                        foreach (TreeNode tnd in tnsd.Nodes)
+                                        foreach (TreeNode tnDir in tnSD.Nodes)
                                         {
                                             ListViewItem lviTemp = new ListViewItem();
-                                            lviTemp.Text = tnd.Text;
+                                            lviTemp.Text = tnDir.Text;
                                             lviTemp.ImageIndex = 0;
-                                            lviTemp.Tag = tnd.Tag;
+                                            lviTemp.Tag = tnDir.Tag;
                                             lvInfo.Items.Add(lviTemp);
                                         }
                                         return;
